@@ -1,0 +1,12 @@
+namespace Acronym
+{
+    public class UIChooseMode : UIButtonBase
+    {
+        public Book.ReadMode mode;
+
+        public override void OnButtonClick()
+        {
+            Book.Mode = mode;
+        }
+    }
+}

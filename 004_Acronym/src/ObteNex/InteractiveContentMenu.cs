@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace ObteNex
+{
+    /// <summary>
+    /// Triggers loading of a given interactive content video.
+    /// </summary>
+    public class InteractiveContentMenu : ContentMenu
+    {
+        [SerializeField]
+        private InteractiveContentManager contentManager;
+        [SerializeField]
+        private GameObject loadingObject;
+
+        [SerializeField]
+        private string[] menuContent = new string[0];
+
+        protected override void OnStartContent(MainMenu mainMenu, int contentIndex)
+        {
+            string content = menuContent[contentIndex];
+            contentManager.LoadInteractiveContent(content);
+            loadingObject.SetActive(true);
+        }
+    }
+}
