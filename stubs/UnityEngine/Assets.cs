@@ -1,0 +1,120 @@
+// Stand-in for Unity's asset types Texture, Texture2D, Sprite, Material, TextAsset and Resources.
+// Resources.Load reads files from the folder in the setting UNITY_RESOURCES_PATH (default under the
+// temp folder): text and .bytes files become TextAssets. Missing art is a blank placeholder. Not
+// Unity's code.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public FilterMode filterMode { get; set; }
+    }
+
+    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
+
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+
+        public void Apply() { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
+    }
+
+    public class Material : Object
+    {
+        public Material(Material source) { name = source.name; mainTexture = source.mainTexture; color = source.color; }
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
+        public Color color { get; set; } = Color.white;
+        public int renderQueue { get; set; } = 2000;
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] data;
+
+        public TextAsset() : this(string.Empty) { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+
+        public string text { get { return Encoding.UTF8.GetString(data); } }
+        public byte[] bytes { get { return data; } }
+        public override string ToString() { return text; }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        private readonly Object loaded;
+
+        internal ResourceRequest(Object loaded) : base(true) { this.loaded = loaded; }
+
+        public Object asset { get { return loaded; } }
+
+        protected internal override void Tick() { Complete(); }
+    }
+
+    public static class Resources
+    {
+        private static string Root
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
+                return string.IsNullOrEmpty(path) ? Path.Combine(Path.GetTempPath(), "game-standin", "Resources") : path;
+            }
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty);
+            if (!Directory.Exists(dir)) { return null; }
+            string file = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path));
+            if (file == null) { return null; }
+            Object asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
+        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new ResourceRequest(null); return op; }
+    }
+}

@@ -1,0 +1,230 @@
+// Stand-in for Unity's GameObject: components, activation (Awake/OnEnable on first activation), tags,
+// layers and scene membership. Not Unity's code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal int sceneHandle;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, new Type[0]) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            sceneHandle = SceneManagement.SceneManager.NewObjectHandle;
+            bool rect = components.Any(c => typeof(RectTransform).IsAssignableFrom(c));
+            AttachComponent(rect ? new RectTransform() : new Transform());
+            foreach (Type t in components)
+            {
+                if (!typeof(Transform).IsAssignableFrom(t)) { AddComponent(t); }
+            }
+        }
+
+        public Transform transform { get { return components.Count > 0 ? components[0] as Transform : null; } }
+
+        public GameObject gameObject { get { return this; } }
+
+        public string tag { get; set; } = "Untagged";
+
+        public int layer { get; set; }
+
+        public bool activeSelf { get { return activeSelfFlag; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (isDestroyed || !activeSelfFlag) { return false; }
+                Transform p = transform.parent;
+                return ReferenceEquals(p, null) || p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public SceneManagement.Scene scene
+        {
+            get { return SceneManagement.SceneManager.SceneFromHandle(transform.root.gameObject.sceneHandle); }
+        }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfFlag == value) { return; }
+            bool before = activeInHierarchy;
+            activeSelfFlag = value;
+            bool after = activeInHierarchy;
+            if (before != after) { EngineHost.PropagateActivation(this, after); }
+        }
+
+        internal void ActivateTree()
+        {
+            if (activeInHierarchy) { EngineHost.PropagateActivation(this, true); }
+        }
+
+        internal void AttachComponent(Component c)
+        {
+            c.owner = this;
+            if (c is Transform && components.Count > 0 && components[0] is Transform old)
+            {
+                ((Transform)c).CopyFrom(old);
+                components[0] = c;
+                EngineHost.allObjects.Remove(old);
+                return;
+            }
+            if (c is Transform) { components.Insert(0, c); } else { components.Add(c); }
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        public Component AddComponent(Type componentType)
+        {
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            AttachComponent(c);
+            foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                RequireComponent rc = (RequireComponent)attr;
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                {
+                    if (req != null && GetComponent(req) == null) { AddComponent(req); }
+                }
+            }
+            if (activeInHierarchy) { EngineHost.AwakeAndEnable(c); }
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+
+        public Component GetComponent(Type type)
+        {
+            return components.FirstOrDefault(c => !c.isDestroyed && type.IsInstanceOfType(c));
+        }
+
+        public Component GetComponent(string type)
+        {
+            return components.FirstOrDefault(c => !c.isDestroyed && (c.GetType().Name == type || c.GetType().FullName == type));
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>() { return components.Where(c => !c.isDestroyed && c is T).Cast<T>().ToArray(); }
+
+        public Component[] GetComponents(Type type) { return components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray(); }
+
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            return EngineHost.Descendants(this, includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return EngineHost.Descendants(this, includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+
+        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+
+        public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; !ReferenceEquals(t, null); t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy) { found.AddRange(t.gameObject.GetComponents<T>()); }
+            }
+            return found.ToArray();
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (Component c in components.ToArray())
+            {
+                if (c is MonoBehaviour mb && !mb.isDestroyed) { received |= EngineHost.InvokeMessage(mb, methodName, value); }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (GameObject g in EngineHost.Descendants(this, false).ToArray()) { g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver); }
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                string[] parts = name.Trim('/').Split('/');
+                GameObject root = EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && ReferenceEquals(g.transform.parent, null) && g.name == parts[0]);
+                Transform t = root?.transform.Find(string.Join("/", parts.Skip(1)));
+                return parts.Length == 1 ? root : t?.gameObject;
+            }
+            return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+        }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            return EngineHost.LiveGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        }
+
+        internal GameObject CloneHierarchy(Dictionary<Object, Object> map)
+        {
+            GameObject copy = (GameObject)CloneRaw();
+            map[this] = copy;
+            typeof(GameObject).GetField("components", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(copy, new List<Component>());
+            foreach (Component c in components)
+            {
+                if (c.isDestroyed) { continue; }
+                Component cc = (Component)c.CloneRaw();
+                cc.ResetLifecycle();
+                copy.components.Add(cc);
+                cc.owner = copy;
+                map[c] = cc;
+            }
+            Transform tcopy = copy.transform;
+            tcopy.children.Clear();
+            tcopy.parentTransform = null;
+            foreach (Transform child in transform.children.ToArray())
+            {
+                GameObject cg = child.gameObject.CloneHierarchy(map);
+                cg.transform.parentTransform = tcopy;
+                tcopy.children.Add(cg.transform);
+            }
+            return copy;
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+}

@@ -1,0 +1,132 @@
+// Stand-in for Unity's UnityEngine.UI components: they hold their state (colour, texture, text,
+// interactable) and Button.onClick invokes for real when the host clicks it. Nothing is drawn. Not
+// Unity's code.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField]
+        private Color m_Color = Color.white;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public virtual Texture mainTexture { get { return null; } }
+        public virtual Material material { get; set; }
+
+        public virtual void SetAllDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+        public virtual void SetNativeSize() { }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+        [SerializeField]
+        private Sprite m_Sprite;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
+        public Type type { get; set; }
+        public FillMethod fillMethod { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public bool preserveAspect { get; set; }
+        public override Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField]
+        private Texture m_Texture;
+
+        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
+        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+        public override Texture mainTexture { get { return m_Texture; } }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField]
+        private string m_Text = string.Empty;
+
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        public int fontSize { get; set; } = 14;
+        public bool supportRichText { get; set; } = true;
+        public TextAnchor alignment { get; set; }
+        public Font font { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField]
+        private bool m_Interactable = true;
+
+        [SerializeField]
+        private Graphic m_TargetGraphic;
+
+        private static Selectable lastSelected;
+
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+
+        public virtual bool IsInteractable() { return m_Interactable; }
+
+        public virtual void Select()
+        {
+            lastSelected = this;
+            if (EventSystem.current != null) { EventSystem.current.SetSelectedGameObject(gameObject); }
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField]
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) { m_OnClick.Invoke(); }
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public enum TextAnchor
+    {
+        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+    }
+
+    public class Font : Object
+    {
+    }
+}
