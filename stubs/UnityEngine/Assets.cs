@@ -9,7 +9,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
@@ -21,7 +21,7 @@ namespace UnityEngine
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
@@ -32,7 +32,7 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
@@ -46,7 +46,7 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         public Material(Material source) { name = source.name; mainTexture = source.mainTexture; color = source.color; }
         public Material(Shader shader) { this.shader = shader; }
@@ -57,12 +57,12 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         private readonly byte[] data;
 
@@ -75,7 +75,7 @@ namespace UnityEngine
         public override string ToString() { return text; }
     }
 
-    public class ResourceRequest : AsyncOperation
+    public partial class ResourceRequest : AsyncOperation
     {
         private readonly Object loaded;
 
@@ -86,7 +86,7 @@ namespace UnityEngine
         protected internal override void Tick() { Complete(); }
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         private static string Root
         {

@@ -6,54 +6,54 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
+    public sealed partial class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
+    public sealed partial class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class PropertyAttribute : Attribute { }
+    public partial class PropertyAttribute : Attribute { }
 
-    public sealed class TooltipAttribute : PropertyAttribute
+    public sealed partial class TooltipAttribute : PropertyAttribute
     {
         public readonly string tooltip;
         public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
     }
 
-    public sealed class HeaderAttribute : PropertyAttribute
+    public sealed partial class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }
     }
 
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed partial class RangeAttribute : PropertyAttribute
     {
         public readonly float min;
         public readonly float max;
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public sealed class SpaceAttribute : PropertyAttribute
+    public sealed partial class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
         public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed partial class TextAreaAttribute : PropertyAttribute
     {
         public TextAreaAttribute() { }
         public TextAreaAttribute(int minLines, int maxLines) { }
     }
 
-    public sealed class MultilineAttribute : PropertyAttribute
+    public sealed partial class MultilineAttribute : PropertyAttribute
     {
         public MultilineAttribute() { }
         public MultilineAttribute(int lines) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
+    public sealed partial class RequireComponent : Attribute
     {
         public Type m_Type0;
         public Type m_Type1;
@@ -64,23 +64,23 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
+    public sealed partial class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { }
         public AddComponentMenu(string menuName, int order) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
+    public sealed partial class DisallowMultipleComponent : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
+    public sealed partial class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteAlways : Attribute { }
+    public sealed partial class ExecuteAlways : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
+    public sealed partial class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
@@ -88,7 +88,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute
+    public sealed partial class ContextMenu : Attribute
     {
         public ContextMenu(string itemName) { }
     }
@@ -100,7 +100,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+    public sealed partial class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeLoadType loadType { get; private set; }
         public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
@@ -111,7 +111,7 @@ namespace UnityEngine
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
+    public sealed partial class FormerlySerializedAsAttribute : Attribute
     {
         public string oldName { get; private set; }
         public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
@@ -121,5 +121,5 @@ namespace UnityEngine.Serialization
 namespace UnityEngine.Scripting
 {
     [AttributeUsage(AttributeTargets.All, Inherited = false)]
-    public class PreserveAttribute : Attribute { }
+    public partial class PreserveAttribute : Attribute { }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class AudioClip : Object
+    public sealed partial class AudioClip : Object
     {
         private float[] data = new float[0];
 
@@ -37,7 +37,7 @@ namespace UnityEngine
         }
     }
 
-    public class AudioSource : Behaviour
+    public partial class AudioSource : Behaviour
     {
         private readonly List<float> oneShots = new List<float>();
         private bool playing;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Component : Object
+    public partial class Component : Object
     {
         internal GameObject owner;
         internal bool awoken;
@@ -41,7 +41,7 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, parameter, options); }
     }
 
-    public class Behaviour : Component
+    public partial class Behaviour : Component
     {
         private bool enabledFlag = true;
 
@@ -59,7 +59,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled { get { return enabledFlag && owner != null && owner.activeInHierarchy && !isDestroyed; } }
     }
 
-    public class MonoBehaviour : Behaviour
+    public partial class MonoBehaviour : Behaviour
     {
         public bool useGUILayout { get; set; } = true;
 
@@ -95,7 +95,7 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
     }
 
-    public class ScriptableObject : Object
+    public partial class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 

@@ -15,7 +15,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData
+    public partial class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         public EventSystem currentInputModule { get; private set; }
@@ -23,7 +23,7 @@ namespace UnityEngine.EventSystems
         public void Use() { used = true; }
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
 
@@ -41,7 +41,7 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         private static EventSystem currentSystem;
         private GameObject selected;

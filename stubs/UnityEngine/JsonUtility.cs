@@ -12,7 +12,7 @@ using System.Text.Json.Nodes;
 
 namespace UnityEngine
 {
-    public static class JsonUtility
+    public static partial class JsonUtility
     {
         public static string ToJson(object obj) { return ToJson(obj, false); }
 

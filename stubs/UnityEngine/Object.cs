@@ -21,7 +21,7 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 
-    public class Object
+    public partial class Object
     {
         private static int nextInstanceId = 1;
         private readonly int instanceId = nextInstanceId++;

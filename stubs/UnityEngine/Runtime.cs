@@ -19,7 +19,7 @@ namespace UnityEngine
         Exception = 4
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         public static bool isDebugBuild { get { return true; } }
 
@@ -51,7 +51,7 @@ namespace UnityEngine
         private static void Write(LogType type, object message) { Application.Emit(message == null ? "Null" : message.ToString(), string.Empty, type); }
     }
 
-    public static class Time
+    public static partial class Time
     {
         private static float scale = 1f;
 
@@ -92,7 +92,7 @@ namespace UnityEngine
         Canceled
     }
 
-    public struct Touch
+    public partial struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
@@ -101,7 +101,7 @@ namespace UnityEngine
         public int tapCount { get; set; }
     }
 
-    public static class Input
+    public static partial class Input
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
@@ -185,7 +185,7 @@ namespace UnityEngine
         ReachableViaLocalAreaNetwork
     }
 
-    public static class Application
+    public static partial class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -250,7 +250,7 @@ namespace UnityEngine
         Unknown = 42
     }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
@@ -261,7 +261,7 @@ namespace UnityEngine
         public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
     }
 
-    public static class SleepTimeout
+    public static partial class SleepTimeout
     {
         public const int NeverSleep = -1;
         public const int SystemSetting = -2;
@@ -276,7 +276,7 @@ namespace UnityEngine
         AutoRotation = 5
     }
 
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         private static Dictionary<string, JsonElement> values;
 

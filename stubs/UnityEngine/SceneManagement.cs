@@ -15,7 +15,7 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public struct Scene
+    public partial struct Scene
     {
         internal int handle;
 
@@ -39,7 +39,7 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode() { return handle; }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         internal class SceneInfo
         {
@@ -195,7 +195,7 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public struct CreateSceneParameters
+    public partial struct CreateSceneParameters
     {
     }
 }

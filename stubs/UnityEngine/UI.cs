@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour
+    public abstract partial class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
@@ -16,7 +16,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract partial class Graphic : UIBehaviour
     {
         [SerializeField]
         private Color m_Color = Color.white;
@@ -35,12 +35,12 @@ namespace UnityEngine.UI
         public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public abstract partial class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
     }
 
-    public class Image : MaskableGraphic
+    public partial class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
@@ -57,7 +57,7 @@ namespace UnityEngine.UI
         public override Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
     }
 
-    public class RawImage : MaskableGraphic
+    public partial class RawImage : MaskableGraphic
     {
         [SerializeField]
         private Texture m_Texture;
@@ -67,7 +67,7 @@ namespace UnityEngine.UI
         public override Texture mainTexture { get { return m_Texture; } }
     }
 
-    public class Text : MaskableGraphic
+    public partial class Text : MaskableGraphic
     {
         [SerializeField]
         private string m_Text = string.Empty;
@@ -79,7 +79,7 @@ namespace UnityEngine.UI
         public Font font { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    public partial class Selectable : UIBehaviour
     {
         [SerializeField]
         private bool m_Interactable = true;
@@ -102,7 +102,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public partial class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -126,7 +126,7 @@ namespace UnityEngine
         UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
     }
 
-    public class Font : Object
+    public partial class Font : Object
     {
     }
 }
