@@ -32,6 +32,7 @@ namespace Example
         public static void BuildMainMenu()
         {
             Spawn<EventSystem>("EventSystem");
+            Spawn<PreventDisplaySleep>("PreventDisplaySleep");
 
             AudioClip pageClip = AudioClip.Create("change_page", 4410, 1, 44100, false);
             Spawn<MainMenu>("MainMenu", menu =>

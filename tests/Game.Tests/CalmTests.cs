@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using CalmCentral;
+using Example;
+using ObteNex;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CalmTests : EngineTest
+    {
+        private sealed class Listener : IComChannelListener
+        {
+            public readonly List<string> Received = new List<string>();
+
+            public void OnComMessageReceived(ComChannel channel, ComUser sender, int messageID, object[] args)
+            {
+                Received.Add(channel.Name + ":" + messageID + " from " + sender.Name);
+            }
+
+            public void OnComMessageReceived(ComChannel channel, ComUser sender, string messageName, object[] args)
+            {
+                Received.Add(channel.Name + ":" + messageName);
+            }
+        }
+
+        [Fact]
+        public void PreventDisplaySleepSendsMessageOneOnItsInterval()
+        {
+            Listener listener = new Listener();
+            ComUser user = Communicator.RegisterUser("SleepPlugin", listener);
+            Scenes.BuildMainMenu();
+            EngineHost.Frames(Mathf.CeilToInt(9.5f / EngineHost.FrameStep));
+            Assert.Empty(listener.Received);
+            EngineHost.Frames(Mathf.CeilToInt(1f / EngineHost.FrameStep));
+            Assert.Equal(new[] { "PreventSleep:1 from PreventDisplaySleep:PreventDisplaySleep" }, listener.Received);
+
+            Communicator.UnregisterUser(user);
+            EngineHost.Frames(Mathf.CeilToInt(10f / EngineHost.FrameStep));
+            Assert.Single(listener.Received);
+        }
+    }
+}
