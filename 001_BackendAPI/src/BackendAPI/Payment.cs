@@ -103,7 +103,7 @@ namespace BackendAPI
 
             // The enum values go into the body as JsonObject serializes them.
             var body = new JsonObject {
-                            { "msg", MsgType.PAYMENT_PREPARE_START_REQ },
+                            { "msg", MsgType.PAYMENT_START_REQ },
                             { "osType", osType },
                             { "paymentService", paymentService },
                             { "subscriptionType", subscriptionType },

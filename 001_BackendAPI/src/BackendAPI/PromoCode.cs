@@ -78,7 +78,7 @@ namespace BackendAPI
             result.Priority = PromoCodePriority;
               
             var body = new JsonObject {
-                { "msg", MsgType.PROMOCODE_ACTIVATE_REQ },
+                { "msg", MsgType.PROMOCODES_ACTIVATE_REQ },
                 { "promoCode", promoCode }
             };
 
