@@ -33,6 +33,7 @@ namespace Example
         {
             Spawn<EventSystem>("EventSystem");
             Spawn<PreventDisplaySleep>("PreventDisplaySleep");
+            Spawn<GamePerformance.GamePerformanceInit>("GamePerformanceInit", init => EngineHost.SetField(init, "projectID", "example-project"));
 
             AudioClip pageClip = AudioClip.Create("change_page", 4410, 1, 44100, false);
             Spawn<MainMenu>("MainMenu", menu =>

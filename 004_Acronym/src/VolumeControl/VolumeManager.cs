@@ -1,4 +1,5 @@
 using System;
+using NAudio.CoreAudioApi;
 using UnityEngine;
 
 namespace VolumeControl
@@ -74,6 +75,11 @@ namespace VolumeControl
 		/// <param name="mute">If set to <c>true</c> mutes the device.</param>
 		private static void MuteSystemDevice(bool mute)
 		{
+			using (MMDeviceEnumerator enumerator = new MMDeviceEnumerator())
+			using (MMDevice device = enumerator.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia))
+			{
+				device.AudioEndpointVolume.Mute = mute;
+			}
 		}
 	}
 }
