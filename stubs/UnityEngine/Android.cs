@@ -33,10 +33,7 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { javaClassName = className; }
 
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-        public void Call(string methodName, params object[] args) { Answer<object>(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { Answer<object>(methodName, args); }
-        public T Get<T>(string fieldName) { return Answer<T>(fieldName, new object[0]); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName, new object[0]); }
 
         public void Dispose() { }
