@@ -130,10 +130,11 @@ namespace BradaRix.Unity
 
 			if( requestStream != null )
 			{
-				// Memory and file streams report a Length, so the body is read in one call; a
-				// short read is trimmed to the count actually returned.
+				// Memory and file streams report a Length, so the body is read in one call from
+				// the start; a short read is trimmed to the count actually returned.
 				if( requestStream is MemoryStream || requestStream is FileStream )
 				{
+					requestStream.Position = 0;
 					var data = new byte[ requestStream.Length ];
 					var count = requestStream.Read( data, 0, data.Length );
 
@@ -212,8 +213,8 @@ namespace BradaRix.Unity
 		private static string EscapeHeaderValue( string headerValue )
 		{
 			// Some characters can currently not be handled by Unity. We need to convert them manually.
-			headerValue = headerValue.Replace( "(", "&#40" );
-			headerValue = headerValue.Replace( ")", "&#41" );
+			headerValue = headerValue.Replace( "(", "&#40;" );
+			headerValue = headerValue.Replace( ")", "&#41;" );
 			return headerValue;
 		}
 
@@ -382,6 +383,10 @@ namespace BradaRix.Unity
 				return false;
 			}
 
+			// Make sure to respect Buffer/Discard response behaviour, writing the buffered body
+			// before the request is marked as finished.
+			FinishDownloadHandler();
+
 			// Upload may finish "late" as local requests are fulfilled without
 			// reading upload stream.
 			HasFinishedUploading = true;
@@ -415,9 +420,6 @@ namespace BradaRix.Unity
 			{
 				this.responseHeaders = null;
 			}
-
-			// Make sure to respect Buffer/Discard response behaviour.
-			FinishDownloadHandler();
 
 			// Dispose internal resources.
 			CloseWebRequest( true );
