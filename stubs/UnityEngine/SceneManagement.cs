@@ -152,7 +152,11 @@ namespace UnityEngine.SceneManagement
 
         internal static void Unload(Scene scene)
         {
-            foreach (GameObject g in scene.GetRootGameObjects()) { EngineHost.DestroyNow(g); }
+            foreach (GameObject g in scene.GetRootGameObjects())
+            {
+                if ((g.hideFlags & HideFlags.DontSave) == HideFlags.DontSave) { g.sceneHandle = DontDestroyHandle; }
+                else { EngineHost.DestroyNow(g); }
+            }
             scenes.Remove(scene.handle);
             if (activeHandle == scene.handle)
             {
