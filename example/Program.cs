@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ObteNex;
+using Server;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -21,6 +22,8 @@ namespace Example
             SetDefault("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-example", "persistent"));
             SetDefault("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Path.GetTempPath(), "game-example", "StreamingAssets"));
             SetDefault("UNITY_RESOURCES_PATH", Path.Combine(Path.GetTempPath(), "game-example", "Resources"));
+            GameServer gameServer = new GameServer();
+            SetDefault("BACKEND_API_ENDPOINT", gameServer.Http.BaseUrl);
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 if (!condition.StartsWith("Scene load progress")) { Console.WriteLine("[" + type + "] " + condition); }

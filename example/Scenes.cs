@@ -38,6 +38,7 @@ namespace Example
             AudioClip pageClip = AudioClip.Create("change_page", 4410, 1, 44100, false);
             Spawn<MainMenu>("MainMenu", menu =>
             {
+                menu.gameObject.AddComponent<BackendAPI.BackendCallbacksInvoker>();
                 AudioSource source = menu.gameObject.AddComponent<AudioSource>();
                 EngineHost.SetField(menu, "changePageAudio", source);
                 EngineHost.SetField(menu, "changePageAudioClip", pageClip);
