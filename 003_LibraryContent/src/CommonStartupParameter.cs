@@ -88,8 +88,9 @@ namespace LibraryContent
 		{
 			int[] value = null;
 			object rawValue = GetRawValue();
-			// An element that fails to parse becomes 0 while the array keeps its length. Any other
-			// value type gives null.
+			// An element that fails to parse becomes 0 while the array keeps its length. An array
+			// of other convertible elements (int[], float[]...) is converted; any other value type
+			// gives null.
 			if (rawValue is string[])
 			{
 				string[] t = (string[])rawValue;
@@ -97,12 +98,12 @@ namespace LibraryContent
 				for (int i = 0; i < t.Length; ++i)
 					int.TryParse(t[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out value[i]);
 			}
-			else if (rawValue is IConvertible[])
+			else if (rawValue is Array)
 			{
-				IConvertible[] t = (IConvertible[])rawValue;
+				Array t = (Array)rawValue;
 				value = new int[t.Length];
 				for (int i = 0; i < t.Length; ++i)
-					value[i] = t[i].ToInt32(CultureInfo.InvariantCulture);
+					value[i] = ((IConvertible)t.GetValue(i)).ToInt32(CultureInfo.InvariantCulture);
 			}
 
 			return value;

@@ -89,6 +89,8 @@ namespace LibraryContent {
 			}
 			
 			storage.Commit(filePath, assetFile.ID, assetFile.Version);
+			// Saved at once: at the next start, files missing from the saved index are deleted.
+			storage.SavePersistentIndex();
 
 			// True only means the CRC check passed and Commit was called. Commit can still fail on
 			// space or IO, and it reports that only in the log.
@@ -110,6 +112,7 @@ namespace LibraryContent {
 			}
 			
 			storage.Commit(fileData, assetFile.ID, assetFile.Version);
+			storage.SavePersistentIndex();
 
 			return true;
 		}
@@ -163,6 +166,8 @@ namespace LibraryContent {
 			// do this "as often as suitable" since it will cast a potential
 			// performance hit on the system, and this way, we allow for more
 			// optimizations than deciding on when to save.
+			// AddAssetFile saves it too, since a file missing from the saved index
+			// is deleted at the next start.
 
 			if (!storage.IsAvailable) { return; }
 

@@ -60,8 +60,9 @@ namespace LibraryContent {
 			set {
 				storageSizeLimit = value;
 				// Lowering the limit below current use evicts the difference right away; raising
-				// it evicts nothing.
-				EvictForStorageSize(value);
+				// it evicts nothing. Before initialization there is no index, and the limit is
+				// only kept.
+				if (this.IsAvailable) { EvictForStorageSize(value); }
 			}
 		}
 			

@@ -33,7 +33,7 @@ namespace LibraryContent
 			if (examinationResults != null)
 				examinationResults.ReportAnswers(questions, answers);
 			else
-				Debug.LogFormat("ExaminationResults.ReportAnswers({0}, {1})", questions, answers);
+				Debug.LogFormat("ExaminationResults.ReportAnswers({0}, {1})", string.Join(", ", questions), string.Join(", ", answers));
 		}
 
 		/// <summary>
