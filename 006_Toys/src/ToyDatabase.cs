@@ -54,17 +54,17 @@ namespace Toys
 		{
 			lock (syncObject)
 			{
-				// The cache is keyed by the code as passed here, while entries are stored under
-				// the masked code below.
+				// Legacy lookups clear the top two bits; the cache is read and written under the
+				// same code.
+				if (legacy)
+				{
+					code = code & 0x3FFFFFFFu;
+				}
+
 				if (cache.ContainsKey (code) && !ignoreCache)
 				{
 					return cache [code];
 				}
-				
-				// Lookups are always legacy with the top two bits cleared, regardless of the
-				// argument.
-				legacy = true;
-				code = code & 0x3FFFFFFFu;
 
 				ToyType resultType = ToyType.UNDEFINED;
 				
@@ -86,7 +86,8 @@ namespace Toys
 		/// </summary>
 		private static bool SearchToy (uint toyCode, bool legacy, out ToyType toyType)
 		{
-			if (debugToys.TryGetValue (toyCode, out toyType))
+			// Debug toys are kept and looked up by their low 30 bits.
+			if (debugToys.TryGetValue (toyCode & 0x3FFFFFFFu, out toyType))
 			{
 				return true;
 			}
@@ -194,7 +195,8 @@ namespace Toys
 
 		internal static bool RegisterDebugToy (ToyType toyType, uint toyCode)
 		{
-			// The first registration for a code wins; later ones return false.
+			// The first registration for a code (its low 30 bits) wins; later ones return false.
+			toyCode = toyCode & 0x3FFFFFFFu;
 			if (!debugToys.ContainsKey (toyCode))
 			{
 				debugToys.Add (toyCode, toyType);

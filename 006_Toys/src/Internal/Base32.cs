@@ -81,10 +81,13 @@ namespace Toys.Internal
 		{
 			byte[] bytes = new byte[(int)Math.Ceiling(((double)str.Length * 5) / 8)];
 
-			// Fewer than 3 characters must still be at least 2, or str[1] throws.
+			// Fewer than 3 characters must still be at least 2, or str[1] throws. Their 10 bits
+			// fill the first byte and the low 2 bits of the second.
 			if (str.Length < 3)
 			{
-				bytes[0] = (byte)(BASE32_VALID_CHARS.IndexOf(str[0]) | (BASE32_VALID_CHARS.IndexOf(str[1]) << 5));
+				int value = BASE32_VALID_CHARS.IndexOf(str[0]) | (BASE32_VALID_CHARS.IndexOf(str[1]) << 5);
+				bytes[0] = (byte)value;
+				bytes[1] = (byte)(value >> 8);
 
 				return bytes;
 			}
