@@ -1,6 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
+using Devices;
 using ObteNex;
+using Server;
+using Toys;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -9,7 +13,7 @@ namespace Example
     /// <summary>
     /// Plays Unity's part for the game's scripts: builds the first scene, calls the
     /// [RuntimeInitializeOnLoadMethod] methods, runs frames and turns each typed line into host
-    /// input, printing the log. Lines: a key name (Escape), "click NAME", "frames N", "quit".
+    /// input, printing the log. Lines: a key name (Escape), "click NAME", "pen ...", "nfc1 ...", "nfc2 ...", "frames N", "quit".
     /// </summary>
     public static class Program
     {
@@ -21,6 +25,9 @@ namespace Example
             SetDefault("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-example", "persistent"));
             SetDefault("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Path.GetTempPath(), "game-example", "StreamingAssets"));
             SetDefault("UNITY_RESOURCES_PATH", Path.Combine(Path.GetTempPath(), "game-example", "Resources"));
+            SetDefault("TOY_INDEX_FOLDER", Path.Combine(Path.GetTempPath(), "game-example", "toy-index"));
+            ToyIndexServer toyIndex = new ToyIndexServer(Environment.GetEnvironmentVariable("TOY_INDEX_FOLDER"));
+            OnlineToyDatabase.IndexUrl = toyIndex.IndexUrl;
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 if (!condition.StartsWith("Scene load progress")) { Console.WriteLine("[" + type + "] " + condition); }
@@ -55,6 +62,10 @@ namespace Example
             {
                 if (!EventSystem.Click(argument)) { Console.WriteLine("No object named " + argument); }
             }
+            else if (command == "pen" || command == "nfc1" || command == "nfc2")
+            {
+                Scan(command, argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            }
             else if (command == "frames")
             {
                 EngineHost.Frames(int.Parse(argument));
@@ -68,6 +79,19 @@ namespace Example
                 Console.WriteLine("Unknown input: " + line);
             }
             return true;
+        }
+
+        /// <summary>Device input: "pen connect", "pen OID", "pen X Y", "nfc1 VALUE PRODUCTCODE" (first-version tag), "nfc2 TYPE CODE" (later tag).</summary>
+        private static void Scan(string device, string[] values)
+        {
+            bool sent = true;
+            if (device == "pen" && values.Length == 1 && values[0] == "connect") { Pen.Connect(); }
+            else if (device == "pen" && values.Length == 1) { sent = Pen.ScanOid(uint.Parse(values[0])); }
+            else if (device == "pen" && values.Length == 2) { sent = Pen.ScanCoordinates(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture)); }
+            else if (device == "nfc1" && values.Length == 2) { NfcReader.ScanV1(uint.Parse(values[0]), values[1]); }
+            else if (device == "nfc2" && values.Length == 2) { NfcReader.ScanV2(ushort.Parse(values[0]), ulong.Parse(values[1])); }
+            else { Console.WriteLine("Unknown " + device + " input"); }
+            if (!sent) { Console.WriteLine("The pen is not connected (pen connect)"); }
         }
 
         private static void SetDefault(string variable, string value)
