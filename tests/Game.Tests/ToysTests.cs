@@ -47,11 +47,23 @@ namespace Game.Tests
             StaticField(typeof(ToyDatabase), "currentChunkIndex").SetValue(null, -1);
             StaticField(typeof(OnlineToyDatabase), "hasLoadedDatabase").SetValue(null, false);
             StaticField(typeof(OnlineToyDatabase), "collections").SetValue(null, null);
-            string cachePath = (string)StaticField(typeof(OnlineToyDatabase), "cachePath").GetValue(null);
-            if (File.Exists(cachePath)) { File.Delete(cachePath); }
+            DeleteOnlineCache();
             OIDScanEventManager.ClearMappedOIDs();
             Pen.Connect();
             receiver = Spawn<ScanReceiver>("Receiver");
+        }
+
+        /// <summary>The online cache's path is fixed when the class loads, inside the first test's folder.</summary>
+        private static void DeleteOnlineCache()
+        {
+            string cachePath = (string)StaticField(typeof(OnlineToyDatabase), "cachePath").GetValue(null);
+            if (File.Exists(cachePath)) { File.Delete(cachePath); }
+        }
+
+        public override void Dispose()
+        {
+            DeleteOnlineCache();
+            base.Dispose();
         }
 
         private static FieldInfo StaticField(Type type, string name) { return type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic); }
