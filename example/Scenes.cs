@@ -1,4 +1,5 @@
 using System;
+using CalmScript;
 using ObteNex;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,6 +18,9 @@ namespace Example
         /// <summary>The main menu's page buttons: object name and the page its click opens.</summary>
         public static readonly string[] PageButtons = { "VideoChant", "VideoSing", "VideoDance", "BookRead", "BookStory", "Minigames", "WordReview" };
 
+        /// <summary>The in-app products the Purchasing object configures (non-consumable).</summary>
+        public static readonly string[] PurchasingProducts = { "unlock_all_books" };
+
         /// <summary>Registers every scene builder with the host.</summary>
         public static void RegisterAll()
         {
@@ -34,6 +38,17 @@ namespace Example
             Spawn<EventSystem>("EventSystem");
             Spawn<PreventDisplaySleep>("PreventDisplaySleep");
             Spawn<GamePerformance.GamePerformanceInit>("GamePerformanceInit", init => EngineHost.SetField(init, "projectID", "example-project"));
+
+            PurchasingData purchasingData = ScriptableObject.CreateInstance<PurchasingData>();
+            EngineHost.SetField(purchasingData, "products", new[] { new PurchasingData.ProductData { productID = PurchasingProducts[0], disclaimer = "Unlocks every book.", productContent = new ProductContent[0] } });
+            Spawn<Purchasing>("Purchasing", purchasing =>
+            {
+                EngineHost.SetField(purchasing, "configureNonConsumableProducts", PurchasingProducts);
+                EngineHost.SetField(purchasing, "purchasingData", purchasingData);
+                GameObject ui = new GameObject("PurchasingUI");
+                ui.transform.SetParent(purchasing.transform, false);
+                ui.AddComponent<ScriptActorLink>();
+            });
 
             AudioClip pageClip = AudioClip.Create("change_page", 4410, 1, 44100, false);
             Spawn<MainMenu>("MainMenu", menu =>

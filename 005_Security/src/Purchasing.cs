@@ -40,9 +40,7 @@ public class Purchasing : MonoBehaviour, IStoreListener
     private OnPurchaseFinished onFinishedCallback;
 
     /// <summary>
-    /// Subscribers get the product id and whether the purchase completed. A failure or success
-    /// raised while nobody is subscribed throws, because the delegate is invoked without a null
-    /// check.
+    /// Subscribers get the product id and whether the purchase completed.
     /// </summary>
     public event OnPurchaseFinished OnPurchase
     {
@@ -165,7 +163,7 @@ public class Purchasing : MonoBehaviour, IStoreListener
         {
             Debug.LogFormat("Purchasing product {0} failed: {1}", i.definition.id, p);
             purchasingActor.SendEvent("OnPurchaseFailed", i.definition.id);
-            onFinishedCallback(i.definition.id, false);
+            onFinishedCallback?.Invoke(i.definition.id, false);
         }
     }
 
@@ -192,7 +190,7 @@ public class Purchasing : MonoBehaviour, IStoreListener
 
         Debug.LogFormat("Purchasing product {0} successful", productId);
         purchasingActor.SendEvent("OnPurchaseSuccessful", productId);
-        onFinishedCallback(productId, true);
+        onFinishedCallback?.Invoke(productId, true);
         return PurchaseProcessingResult.Complete;
     }
 
