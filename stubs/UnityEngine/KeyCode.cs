@@ -62,6 +62,8 @@ namespace UnityEngine
         Keypad7 = 263,
         Keypad8 = 264,
         Keypad9 = 265,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
         KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
