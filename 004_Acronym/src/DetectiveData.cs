@@ -135,7 +135,7 @@ public class DetectiveData : MonoBehaviour
             }
 
             // final
-            if (j == (markAmount[randomTrail] - 2))
+            if (j == (markAmount[randomTrail] - 1))
             {
                 sc.isFinal = true;
             }

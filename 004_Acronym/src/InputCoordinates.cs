@@ -35,7 +35,7 @@ public class InputCoordinates : MonoBehaviour
     {
         // no matching rectangle
         Rect resultRect = new Rect(0, 0, 1, 1);
-        if (inputCoordinateAreas != null)
+        if (inputCoordinateRects != null)
         {
             // The first matching area in array order wins where areas overlap.
             for (int i = 0; i < inputCoordinateRects.Length; ++i)
@@ -54,7 +54,7 @@ public class InputCoordinates : MonoBehaviour
     public bool HasRectForPoint(Vector2 point)
     {
         bool found = false;
-        if (inputCoordinateAreas != null)
+        if (inputCoordinateRects != null)
         {
             for (int i = 0; i < inputCoordinateRects.Length; ++i)
             {

@@ -3,7 +3,7 @@ using CalmScript;
 
 /// <summary>
 /// Plasters and wounds are built as pooled child objects at start, so no prefabs are needed; the
-/// wound anchors in wound must be assigned before Start.
+/// wound anchors in wound are assigned in the scene, before Start.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
 public class PrototypeBandaidWounds : MonoBehaviour
@@ -24,7 +24,6 @@ public class PrototypeBandaidWounds : MonoBehaviour
 	public float woundOffset = 0.1f;
 	public int bandAidPool = 10;
 	public float bandAidOffset = -0.035f;
-	[HideInInspector]
 	public GameObject[] wound = new GameObject[100];
 	private GameObject[] woundContainer;
 	private GameObject[] bandAid;

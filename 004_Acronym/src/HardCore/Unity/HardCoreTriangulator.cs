@@ -46,7 +46,8 @@ namespace HardCore.Unity
 
             int nv = n;
             // Guard against endless looping: if 2*nv steps pass without clipping an ear, the
-            // polygon is treated as degenerate and the partial result is returned.
+            // polygon is treated as degenerate and the partial result is returned, reversed like a
+            // full one.
             int count = 2 * nv;
             // v walks the remaining ring; each step tests the ear formed by three consecutive
             // vertices a, b, c, wrapping at nv.
@@ -55,7 +56,7 @@ namespace HardCore.Unity
                 if ((count--) <= 0)
                 {
                     // Error, probably bad polygon
-                    return indices.ToArray();
+                    break;
                 }
 
                 a = v;
@@ -163,7 +164,7 @@ namespace HardCore.Unity
                 if ((count--) <= 0)
                 {
                     // Error, probably bad polygon
-                    return indices.ToArray();
+                    break;
                 }
 
                 a = v;
