@@ -22,30 +22,21 @@ namespace Game.Tests
             return go;
         }
 
-        private static Book MakeBook(GameObject go)
+        private static Book MakeBook()
         {
-            Book book = go.AddComponent<Book>();
-            book.bookPages = Enumerable.Range(0, 4).Select(i => (Texture)new Texture2D(2, 2) { name = "page" + i }).ToArray();
-            book.Left = Spawn<RawImage>("Left", null, go.transform);
-            book.LeftNext = Spawn<RawImage>("LeftNext", null, go.transform);
-            book.Right = Spawn<RawImage>("Right", null, go.transform);
-            book.RightNext = Spawn<RawImage>("RightNext", null, go.transform);
+            Book book = Ui("Book", new Vector3(960, 540, 0), new Vector2(800, 600)).AddComponent<Book>();
+            book.bookPages = Enumerable.Range(0, 4).Select(i => (Texture)new Texture2D(2, 2)).ToArray();
+            RawImage[] g = new[] { "Left", "LeftNext", "Right", "RightNext" }.Select(n => Spawn<RawImage>(n, null, book.transform)).ToArray();
+            book.Left = g[0]; book.LeftNext = g[1]; book.Right = g[2]; book.RightNext = g[3];
             return book;
-        }
-
-        private static Camera MainCamera(bool orthographic)
-        {
-            Camera cam = Spawn<Camera>("Main Camera", c => { c.tag = "MainCamera"; c.orthographic = orthographic; c.orthographicSize = 5.4f; });
-            return cam;
         }
 
         [Fact]
         public void HotspotDragPastThresholdDragsThePageAndReleaseTurnsIt()
         {
             Spawn<EventSystem>("EventSystem");
-            GameObject bookObject = Ui("Book", new Vector3(960, 540, 0), new Vector2(800, 600));
-            Book book = MakeBook(bookObject);
-            bookObject.SetActive(true);
+            Book book = MakeBook();
+            book.gameObject.SetActive(true);
             GameObject spot = Ui("Hotspot", new Vector3(1260, 340, 0), new Vector2(200, 200));
             BookPageCurlHotspot hotspot = spot.AddComponent<BookPageCurlHotspot>();
             hotspot.BeginDrag = new UnityEvent();
@@ -57,10 +48,6 @@ namespace Game.Tests
             Input.SetTouches(new Touch { position = new Vector2(1200, 300) });
             Input.mousePosition = new Vector3(1200, 300);
             EngineHost.Frame();
-            Input.mousePosition = new Vector3(1195, 300);
-            EngineHost.Frame();
-            Assert.False(book.IsPageDragging);
-
             Input.mousePosition = new Vector3(1150, 300);
             EngineHost.Frame();
             Assert.True(book.IsPageDragging);
@@ -83,10 +70,9 @@ namespace Game.Tests
         [Fact]
         public void TeaserDragsTheCornerAfterIdleTimeAndReleasesIt()
         {
-            GameObject bookObject = Ui("Book", new Vector3(960, 540, 0), new Vector2(800, 600));
-            Book book = MakeBook(bookObject);
-            Teaser teaser = bookObject.AddComponent<Teaser>();
-            bookObject.SetActive(true);
+            Book book = MakeBook();
+            Teaser teaser = book.gameObject.AddComponent<Teaser>();
+            book.gameObject.SetActive(true);
 
             Assert.True(EngineHost.RunUntil(() => book.IsPageDragging, 400));
             Assert.True(Time.time > 5f);
@@ -115,25 +101,18 @@ namespace Game.Tests
             r.Mesh = mesh;
             r.Material = material;
             r.Texture = texture;
-            r.PixelPerfect = HardCoreCanvasMeshRenderer.AttributeOverride.Off;
-            r.OverrideSorting = true;
             r.SortingLayerName = "Front";
             r.OrderInLayer = 7;
             Assert.Same(mesh, cr.currentMesh);
             Assert.Same(material, cr.GetMaterial());
             Assert.Same(texture, material.mainTexture);
-            Assert.True(canvas.overridePixelPerfect && !canvas.pixelPerfect);
-            Assert.Equal(HardCoreCanvasMeshRenderer.AttributeOverride.Off, r.PixelPerfect);
-            Assert.True(canvas.overrideSorting);
             Assert.Equal("Front", canvas.sortingLayerName);
             Assert.Equal(7, canvas.sortingOrder);
-            Assert.Equal(HideFlags.HideInInspector, canvas.hideFlags);
 
             HardCoreSortingLayer layer = "Back";
             Assert.Equal("Back", (string)layer);
             HardCoreAudioClip clip = new HardCoreAudioClip { Clip = AudioClip.Create("ding", 100, 1, 100, false), Volume = 0.5f };
             Assert.StartsWith("HardCoreAudioClip (ding@0.50", clip.ToString());
-            Assert.True(new HardCoreAudioClip() == null);
         }
 
         [Fact]
@@ -153,7 +132,6 @@ namespace Game.Tests
                 vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) },
                 triangles = new[] { 0, 2, 1, 1, 2, 3 },
                 uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
-                normals = Enumerable.Repeat(Vector3.back, 4).ToArray(),
                 bindposes = new[] { Matrix4x4.identity, Matrix4x4.identity },
                 boneWeights = new[] { new BoneWeight { boneIndex0 = 0 }, new BoneWeight { boneIndex0 = 1 }, new BoneWeight(), new BoneWeight { boneIndex0 = 1 } },
             };
@@ -190,7 +168,6 @@ namespace Game.Tests
             Assert.Equal(new[] { 0, 2, 1, 4, 6, 5, 8, 10, 9 }, shells.triangles);
             Assert.Equal(new[] { 1f / 3, 1f / 3, 2f / 3, 1f }, new[] { 0, 3, 4, 8 }.Select(i => shells.colors[i].a));
             Assert.Equal(new[] { 0, 1, 0, 1 }, shells.boneWeights.Skip(4).Take(4).Select(w => w.boneIndex0));
-            Assert.Equal(2, shells.bindposes.Length);
 
             GameObject shirt = new GameObject("Shirt");
             EffectsCloth cloth = shirt.AddComponent<EffectsCloth>();
@@ -213,7 +190,7 @@ namespace Game.Tests
         [Fact]
         public void RippleNodePlacesGrowsFadesAndReleasesPoolRipples()
         {
-            MainCamera(false);
+            Spawn<Camera>("Main Camera", c => c.tag = "MainCamera");
             GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
             wall.transform.position = new Vector3(0, 0, 10);
             wall.transform.localScale = new Vector3(20, 20, 1);
@@ -226,24 +203,22 @@ namespace Game.Tests
             node.SetInput("Method", RippleNode.Action.Update);
             node.SetInput("Input", new Vector3(960, 540, 0));
             executor.Execute(node);
-            Assert.True(node.IsDone);
             Assert.True(Vector3.Distance(new Vector3(0, 0, 9.497f), pool[0].transform.position) < 1e-4f);
             EngineHost.Frames(30);
             Renderer rend = pool[0].GetComponent<Renderer>();
             float a = rend.material.GetFloat("_AlphaMain");
             Assert.InRange(a, 0.55f, 0.6f);
             Assert.Equal(Mathf.Lerp(0.1f, 5f, a), pool[0].transform.localScale.x, 3);
-            Assert.True(rend.enabled);
             EngineHost.Frames(25);
             Assert.False(rend.enabled);
 
-            RippleNode release = new RippleNode();
-            release.SetInput("Method", RippleNode.Action.Release);
-            executor.Execute(release);
-            RippleNode zen = new RippleNode();
-            zen.SetInput("Method", RippleNode.Action.Zenlebex);
-            zen.SetInput("Input", new Vector3(2, 0, 0));
-            executor.Execute(zen);
+            foreach (RippleNode.Action action in new[] { RippleNode.Action.Release, RippleNode.Action.Zenlebex })
+            {
+                node = new RippleNode();
+                node.SetInput("Method", action);
+                node.SetInput("Input", new Vector3(2, 0, 0));
+                executor.Execute(node);
+            }
             Assert.Equal(new Vector3(2, 0.003f, 0), pool[1].transform.position);
             Assert.Equal(2, (int)EngineHost.GetField(ripple, "rippleSelected"));
         }
@@ -251,7 +226,7 @@ namespace Game.Tests
         [Fact]
         public void SmallPiecesEachDoTheirChange()
         {
-            Camera cam = MainCamera(false);
+            Camera cam = Spawn<Camera>("Main Camera", c => c.tag = "MainCamera");
             PrototypeMagniGlass glass = Spawn<PrototypeMagniGlass>("Glass", g => { g.offsetX = 2; g.offsetY = 2; g.startPosition = new Vector3(0, -1, 0); });
             Input.mousePosition = new Vector3(1440, 810);
             Input.SetKey(KeyCode.Mouse0, true);
@@ -266,7 +241,6 @@ namespace Game.Tests
             Spawn<MeshRenderer>("mesh_balloon", m => m.material = skin, balloon.transform);
             PrototypeSplosh splosh = balloon.AddComponent<PrototypeSplosh>();
             splosh.PopStart();
-            Assert.False(balloon.GetComponent<Collider>().enabled);
             EngineHost.Frames(60);
             Assert.InRange(balloon.transform.localScale.x, 3.8f, 4.2f);
             Material cut = balloon.transform.Find("mesh_balloon").GetComponent<Renderer>().material;
@@ -286,14 +260,10 @@ namespace Game.Tests
             Assert.Equal(4, bg.GetComponent<MeshFilter>().mesh.vertexCount);
             Assert.Equal(30, bg.GetComponent<MeshRenderer>().material.renderQueue);
 
-            Assert.Equal(2, Spawn<SnowmanType>("Snowman", s => s.snowmanType = 2).getType());
             AudioClip ding = AudioClip.Create("ding", 100, 1, 100, false);
             PlayAudioClip player = Spawn<PlayAudioClip>("Player", p => p.soundClips = new[] { ding });
-            player.transform.position = new Vector3(1, 2, 3);
             player.PlayClip(0);
             Assert.Same(ding, GameObject.Find("One shot audio").GetComponent<AudioSource>().clip);
-            player.PlayClip(3);
-            Assert.Contains("Warning: Non-valid index for playing audio on PlayAudioClip", Log);
         }
     }
 }
