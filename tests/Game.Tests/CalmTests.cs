@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CalmCentral;
+using CalmScript;
 using Example;
 using ObteNex;
 using UnityEngine;
@@ -38,6 +39,20 @@ namespace Game.Tests
             Communicator.UnregisterUser(user);
             EngineHost.Frames(Mathf.CeilToInt(10f / EngineHost.FrameStep));
             Assert.Single(listener.Received);
+        }
+    
+        [Fact]
+        public void ExecutorRunsANodeWithItsInputsAndReadsItsOutputs()
+        {
+            ScriptExecutor executor = Spawn<ScriptExecutor>("Graph");
+            RayToSurfacePointNode node = new RayToSurfacePointNode();
+            node.SetInput("RaycastHit", new RaycastHit { point = new Vector3(1f, 2f, 3f), normal = new Vector3(0f, 0f, -4f) });
+            node.SetInput("Offset", 0.5f);
+            executor.Execute(node);
+
+            Assert.True(node.IsDone);
+            Assert.True(new Vector3(1f, 2f, 2.5f) == (Vector3)node.GetOutput("Position"));
+            Assert.True(new Vector3(0f, 0f, -1f) == (Quaternion)node.GetOutput("Rotation") * Vector3.up);
         }
     }
 }
