@@ -27,9 +27,10 @@ namespace Example
             EngineHost.RegisterScene(MainMenuScene, scene => BuildMainMenu());
             foreach (string page in new[] { "Scenes/ChantMenu", "Scenes/SingMenu", "Scenes/DanceMenu", "Scenes/ReadAlongMenu", "Scenes/StorybooksMenu", "Scenes/MiniGamesMenu" })
             {
-                EngineHost.RegisterScene(page, scene => Spawn<GoToMainMenu>("GoToMainMenu"));
+                EngineHost.RegisterScene(page, scene => { Spawn<GoToMainMenu>("GoToMainMenu"); ContentScenes.BuildContentMenu(scene); });
             }
             EngineHost.RegisterScene("Scenes/VideoPlayerScene", scene => Spawn<GoToVideoMenu>("GoToVideoMenu"));
+            ContentScenes.RegisterAll();
         }
 
         /// <summary>Builds the first scene, Scenes/MainMenu.</summary>

@@ -130,6 +130,11 @@ public class ContentPlayer : MonoBehaviour
     {
         // Reset the progress before starting
         ResetAndDisplayLoadingScreen();
+        if (contentApplication != null)
+        {
+            // a reloaded content reports again once it has loaded
+            contentApplication.IsContentFinishedLoading = false;
+        }
 
         // load within a background thread
         sceneLoad = SceneManager.LoadSceneAsync(ContentSceneName, LoadSceneMode.Additive);

@@ -156,13 +156,12 @@ public class DownloadQueue
             onDownloadStarted(currentDownload);
         }
 
-        // handle download error
+        // handle download error: the rest of the queue is dropped, as the content can't play without this file
         if (currentDownload != null && !string.IsNullOrEmpty(currentDownload.error))
         {
             onDownloadError(currentDownload);
 
-            currentDownload.Dispose();
-            currentDownload = null;
+            Clear();
         }
 
         // handle download completion.

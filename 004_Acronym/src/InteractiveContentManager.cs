@@ -302,6 +302,7 @@ public class InteractiveContentManager : MonoBehaviour
         {
             ContentPlayer.ContentName = string.Empty;
             Debug.LogErrorFormat("can't load {0}, doesn't exist in configuration", contentName);
+            failed = true;
         }
     }
 }

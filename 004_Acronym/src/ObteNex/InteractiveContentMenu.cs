@@ -19,7 +19,8 @@ namespace ObteNex
         {
             string content = menuContent[contentIndex];
             contentManager.LoadInteractiveContent(content);
-            loadingObject.SetActive(true);
+            // content missing from the configuration fails at once, and then nothing is loading
+            loadingObject.SetActive(!contentManager.Failed);
         }
     }
 }
