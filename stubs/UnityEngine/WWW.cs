@@ -1,9 +1,10 @@
 // Stand-in for Unity's WWW, as far as the game's scripts use it: LoadFromCacheOrDownload fetches an
 // asset bundle file (see AssetBundle.cs for the stand-in bundle format). A file:// URL is read from
 // disk, 16 KB a frame so progress moves; an http(s) URL is fetched through HttpClient in the
-// background. The frame loop steps it (through a tracked AsyncOperation); once done, error is set if
-// the file could not be read, the server answered an error status, or the data is no bundle.
-// Nothing is cached, so the version and CRC are not checked. Not Unity's code.
+// background, a frame waiting up to one frame step for it. The frame loop steps it (through a
+// tracked AsyncOperation); once done, error is set if the file could not be read, the server
+// answered an error status, or the data is no bundle. Nothing is cached, so the version and CRC
+// are not checked. Not Unity's code.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -73,6 +74,7 @@ namespace UnityEngine
             protected internal override void Tick()
             {
                 if (isFile) { ReadFileChunk(); return; }
+                ((IAsyncResult)download).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(EngineHost.FrameStep));
                 long length = Interlocked.Read(ref total);
                 if (length > 0) { progress = Math.Min(1f, (float)Interlocked.Read(ref received) / length); }
                 if (!download.IsCompleted) { return; }
