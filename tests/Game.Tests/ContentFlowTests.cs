@@ -142,7 +142,7 @@ namespace Game.Tests
             OpenPage(MainMenu.MenuPage.BookRead);
             InteractiveContentMenu menu = Object.FindObjectOfType<InteractiveContentMenu>();
             InteractiveContentManager manager = Object.FindObjectOfType<InteractiveContentManager>();
-            GameObject loading = GameObject.Find("Loading") ?? (GameObject)EngineHost.GetField(menu, "loadingObject");
+            GameObject loading = (GameObject)EngineHost.GetField(menu, "loadingObject");
             EngineHost.SetField(menu, "menuContent", new[] { "nosuchcontent" });
             Assert.True(EventSystem.Click("Book_Ocean"));
             Assert.True(EngineHost.RunUntil(() => manager.Failed, 120));
