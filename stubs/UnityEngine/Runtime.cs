@@ -203,7 +203,8 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return SettingPath("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets"); } }
         public static string temporaryCachePath { get { return SettingPath("UNITY_TEMPORARY_CACHE_PATH", "cache"); } }
         public static string dataPath { get { return SettingPath("UNITY_DATA_PATH", "Data"); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        /// <summary>The platform the game runs on; a host call may set a phone platform to take its branches.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }

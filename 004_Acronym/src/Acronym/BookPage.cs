@@ -187,7 +187,7 @@ namespace Acronym
             }
 
             // In Screening mode the page is reset but narration does not start again.
-            if (Book.Mode != BookMode.Screening)
+            if (Book.Mode != Book.ReadMode.Screening)
             {
                 foreach (BookText text in texts)
                 {

@@ -60,7 +60,7 @@ namespace Acronym
 			}
 
 			// Counts runs of whitespace. The word at index n starts right after the nth run. If
-			// there are fewer runs, min stays -1 and the scans below start at -1.
+			// there are fewer runs, min stays -1 and (-1, -1) is returned.
 			int whitespaceCount = 0;
 			
 			if (index == 0)
@@ -86,6 +86,11 @@ namespace Acronym
 						}
 					}
 				}
+			}
+
+			if (min < 0)
+			{
+				return new Tuple<int, int>(min, max);
 			}
 
 			// find the max (the end of the word)

@@ -28,7 +28,7 @@ namespace Acronym
             }
 
             /// <summary>
-            /// Records the full type name, whereas Despam compares against the short type name.
+            /// Records the full type name, which Despam compares against.
             /// </summary>
             public EventCapture(UnityEngine.Object target, string methodName) : this(target.GetType().FullName, methodName) { }
 
@@ -87,12 +87,12 @@ namespace Acronym
             public EventOverride(EventCapture capture) : base(capture) { }
 
             /// <summary>
-            /// Stores only the short Name of the monitor type, but DespamEvent resolves it with
+            /// Stores the full name of the monitor type, which DespamEvent resolves with
             /// Type.GetType.
             /// </summary>
             public EventOverride(EventCapture capture, Type monitorType, UnityEngine.Object monitorTarget) : this(capture)
             {
-                MonitorTypeName = monitorType.Name;
+                MonitorTypeName = monitorType.FullName;
                 MonitorTarget = monitorTarget;
             }
 
@@ -145,7 +145,7 @@ namespace Acronym
             Button.ButtonClickedEvent onClick = button.onClick;
             foreach (EventOverride eventOverride in EventOverrides)
             {
-                foreach (PersistentEvent pe in onClick.GetPersistentEvents().Where(pe => pe.MethodName == eventOverride.MethodName && pe.Target != null && pe.Target.GetType().Name == eventOverride.TypeName))
+                foreach (PersistentEvent pe in onClick.GetPersistentEvents().Where(pe => pe.MethodName == eventOverride.MethodName && pe.Target != null && pe.Target.GetType().FullName == eventOverride.TypeName))
                 {
                     despamEvents.Add(new DespamEvent(onClick, pe.EventIndex, eventOverride.MonitorTypeName, eventOverride.MonitorTarget));
                 }

@@ -88,10 +88,10 @@ namespace Acronym
 
 					// widthSize is the scrollable span. The thumbnail's local x, from -widthSize/2
 					// to +widthSize/2, is mapped to 0..widthSize and then to 0..1 to centre the
-					// current page.
+					// current page. With one page there is no span and the strip stays at 0.
 					float widthSize = contentRect.rect.width - (grid.padding.left + grid.padding.right + grid.cellSize.x);
 					float newValue = HelperExtensions.ConvertRange(rect.localPosition.x, -widthSize * 0.5f, widthSize * 0.5f, 0.0f, widthSize);
-					scrollRect.horizontalNormalizedPosition = newValue / widthSize;
+					scrollRect.horizontalNormalizedPosition = widthSize > 0.0f ? newValue / widthSize : 0.0f;
 				}
 				else
 				{

@@ -1,0 +1,75 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Acronym
+{
+    /// <summary>
+    /// Records the child reading a paragraph: shows the text, plays the narrator's sentence first
+    /// when there is one, then records for up to the paragraph's duration or until Stop, and hands
+    /// back the take (null when nothing was recorded).
+    /// </summary>
+    public class RecordWidget : Panel_Base
+    {
+        [SerializeField]
+        private Text m_text;
+
+        private UnityAction<AudioClip> m_onFinished;
+        private bool m_stopRequested;
+
+        public void Open(int duration, string text, AudioClip originalClip, UnityAction<AudioClip> onFinished)
+        {
+            m_onFinished = onFinished;
+            m_stopRequested = false;
+            if (m_text != null)
+            {
+                m_text.text = text;
+            }
+
+            SetActive(true);
+            StartCoroutine(Record(duration, originalClip));
+        }
+
+        /// <summary>
+        /// Ends the recording early (the Stop button).
+        /// </summary>
+        public void StopRecording()
+        {
+            m_stopRequested = true;
+        }
+
+        private IEnumerator Record(int duration, AudioClip originalClip)
+        {
+            if (originalClip != null)
+            {
+                Book.Audio.PlaySentence(originalClip);
+                yield return null;
+                while (Book.Audio.IsSentencePlaying && !m_stopRequested)
+                {
+                    yield return null;
+                }
+                Book.Audio.StopSentence();
+            }
+
+            AudioClip recording = null;
+            if (!m_stopRequested)
+            {
+                recording = AudioRecorder.instance.StartRecording(duration);
+                float endTime = Time.time + duration;
+                while (recording != null && !m_stopRequested && Time.time < endTime)
+                {
+                    yield return null;
+                }
+            }
+
+            AudioClip take = AudioRecorder.instance.StopRecording(recording);
+            SetActive(false);
+
+            if (m_onFinished != null)
+            {
+                m_onFinished(take);
+            }
+        }
+    }
+}
