@@ -210,9 +210,12 @@ namespace UnityEngine
                 map[c] = cc;
             }
             Transform tcopy = copy.transform;
-            tcopy.children.Clear();
+            // The copied transform shares the original's child list until it gets its own.
+            Transform[] originalChildren = transform.children.ToArray();
+            typeof(Transform).GetField("children", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(tcopy, new List<Transform>());
             tcopy.parentTransform = null;
-            foreach (Transform child in transform.children.ToArray())
+            foreach (Transform child in originalChildren)
             {
                 GameObject cg = child.gameObject.CloneHierarchy(map);
                 cg.transform.parentTransform = tcopy;

@@ -152,6 +152,13 @@ namespace UnityEngine
                         }
                         f.SetValue(target, copy);
                     }
+                    else if (v is System.Collections.IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        // A serialized list belongs to its instance, as Unity copies it, with references into the copy remapped.
+                        System.Collections.IList copy = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+                        foreach (object e in list) { copy.Add(e is Object eo && map.TryGetValue(eo, out Object ne) ? ne : e); }
+                        f.SetValue(target, copy);
+                    }
                 }
             }
         }

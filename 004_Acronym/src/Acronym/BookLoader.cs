@@ -154,7 +154,9 @@ namespace Acronym
             int target = first ? currentHolder : 1 - currentHolder;
             BookPageController holder = pageHolders[target];
             holder.DestroyPage();
-            holder.SetActivePage(Instantiate(pages[index]));
+            BookPage page = Instantiate(pages[index]);
+            holder.SetActivePage(page);
+            page.gameObject.SetActive(true);
             holderPages[target] = index;
             yield return StartCoroutine(holder.LoadAndInitialize(useResourcesInsteadOfAssetbundles));
             loadingPanel.SetActive(false);
