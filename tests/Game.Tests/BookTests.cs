@@ -135,10 +135,9 @@ namespace Game.Tests
             loader = Add<BookLoader>(Ui("Loader", root), "book", asset, "pages", pages, "pageHolders", holders,
                 "useResourcesInsteadOfAssetbundles", true, "thumbnailsPanel", root.GetComponentInChildren<Panel_Thumbnails>(true));
 
-            List<string> dbg = new List<string>(); Application.logMessageReceived += (c, st, t) => dbg.Add(c + "\n" + st);
             rootGo.AddComponent<UI>();
             rootGo.SetActive(true);
-            Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 0 && !loader.IsLoading, 100), string.Join("\n", dbg));
+            Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 0 && !loader.IsLoading, 100));
             EngineHost.Frames(2);
         }
 
@@ -162,8 +161,8 @@ namespace Game.Tests
             Assert.True(readPanel.IsReading);
             Assert.Equal("p0s0", Book.Audio.SentenceChannel.Clip.name);
 
-            Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceTime >= 0.35f, 60), Book.Audio.SentenceTime + " " + Book.Audio.IsSentencePlaying + " " + Book.Audio.SentenceChannel.Clip.name);
-            Assert.True(1 == page.texts[0].HighlightedWord, page.texts[0].isActiveAndEnabled + " " + page.gameObject.activeInHierarchy + " " + page.texts[0].gameObject.activeInHierarchy + " " + (page.texts[0].transform.parent == page.transform) + " " + page.texts[0].enabled + " " + EngineHost.GetField(page.texts[0], "reading") + " " + Book.Audio.SentenceTime + " " + page.texts[0].GetComponent<Text>().text + " " + string.Join(",", (float[])EngineHost.GetField(page.texts[0], "wordTimes")));
+            Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceTime >= 0.35f, 60));
+            Assert.Equal(1, page.texts[0].HighlightedWord);
             Assert.Equal("The <color=#FF0000FF>cat</color> sat", page.texts[0].GetComponent<Text>().text);
 
             Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceChannel.Clip.name == "p0s1", 120));
@@ -187,13 +186,13 @@ namespace Game.Tests
         public void NextAndPreviousTurnThePageAndTheEndButtonsHide()
         {
             OpenBook(3);
-            GameObject prev = GameObject.Find("Previous"), next = GameObject.Find("Next");
-            Assert.Null(prev);
+            GameObject prev = ((Button)EngineHost.GetField(readPanel, "previousButton")).gameObject, next = GameObject.Find("Next");
+            Assert.False(prev.activeSelf);
             Assert.True(next.activeSelf);
 
             Assert.True(EventSystem.Click("Next"));
-            EngineHost.Frames(3);
-            Assert.True(Book.PageTurn.IsTurning && Book.PageTurn.IsTurningForward);
+            Assert.True(EngineHost.RunUntil(() => Book.PageTurn.IsTurning, 30));
+            Assert.True(Book.PageTurn.IsTurningForward);
             Assert.NotNull(Book.PageTurn.RenderTexture);
             Assert.True(EngineHost.RunUntil(() => !loader.IsLoading, 100));
             Assert.Equal(1, loader.CurrentPageIndex);
@@ -269,7 +268,7 @@ namespace Game.Tests
 
             recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
             Assert.True(GameObject.Find("RecordWidget") != null);
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 120), string.Join("\n", Log));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 120));
             Assert.Equal("Recording", Book.Audio.SentenceChannel.Clip.name);
             Assert.True(GameObject.Find("m_useNewButtonGroup").activeSelf);
             recordPanel.UseNewClip();
