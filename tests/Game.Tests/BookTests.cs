@@ -259,6 +259,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WordPastTheEndAndAOnePageStripAreHandled()
+        {
+            string[] words = { "a", "bc" };
+            Assert.Equal(Tuple.Create(2, 3), BookTextHelper.GetMinMax("a bc", words, 1, 0));
+            Assert.Equal(Tuple.Create(-1, -1), BookTextHelper.GetMinMax("a bc", words, 2, 0));
+
+            OpenBook(1, extra: r => BuildThumbnails(r));
+            Panel_Thumbnails thumbnails = root.GetComponentInChildren<Panel_Thumbnails>(true);
+            thumbnails.Show();
+            Assert.Equal(0f, thumbnails.GetComponentInChildren<ScrollRect>().horizontalNormalizedPosition);
+        }
+
+        [Fact]
         public void RecordedTakeIsSavedAsWavAndReadInRecordableMixed()
         {
             OpenBook(1);
