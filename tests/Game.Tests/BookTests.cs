@@ -396,6 +396,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PenScanOfAnItemsOidClicksIt()
+        {
+            OpenBook(1, extra: r => r.gameObject.AddComponent<BookOidScanRelay>());
+            GameObject item = Ui("Item", root, typeof(Button), typeof(Image));
+            Add<UIChangeColor>(item, "colors", new[] { Color.white, Color.red });
+            Add<OidScanListener>(item, "m_oid", 4242u);
+            Devices.Pen.Connect();
+            EngineHost.Frame();
+            Devices.Pen.ScanOid(17);
+            EngineHost.Frame();
+            Assert.Equal(Color.white, item.GetComponent<Image>().color);
+            Devices.Pen.ScanOid(4242);
+            EngineHost.Frame();
+            Assert.Equal(Color.red, item.GetComponent<Image>().color);
+        }
+
+        [Fact]
         public void DespammedButtonIgnoresClicksUntilItsSoundEndsAndDisablerComesBack()
         {
             OpenBook(1);
