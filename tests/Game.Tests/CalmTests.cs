@@ -54,5 +54,28 @@ namespace Game.Tests
             Assert.True(new Vector3(1f, 2f, 2.5f) == (Vector3)node.GetOutput("Position"));
             Assert.True(new Vector3(0f, 0f, -1f) == (Quaternion)node.GetOutput("Rotation") * Vector3.up);
         }
+    
+        [Fact]
+        public void EnteringTheBookOpenedStateBroadcastsOnItsScriptChannel()
+        {
+            List<object[]> received = new List<object[]>();
+            ScriptChannel.FindOrCreate("Books").EventReceived += (name, args) => { if (name == "BookOpened") { received.Add(args); } };
+            bookOpenedBehaviour behaviour = ScriptableObject.CreateInstance<bookOpenedBehaviour>();
+            behaviour.Channel = "Books";
+            behaviour.Message = "BookOpened";
+            Animator animator = Spawn<Animator>("Book", a =>
+            {
+                a.AddState("Closed");
+                a.AddState("Open", 1f, behaviour);
+                a.AddTransition("Closed", "Open", "open");
+            });
+            EngineHost.Frames(2);
+            Assert.Empty(received);
+
+            animator.SetTrigger("open");
+            EngineHost.Frames(2);
+            Assert.Single(received);
+            Assert.Same(animator, received[0][0]);
+        }
     }
 }
