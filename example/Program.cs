@@ -30,6 +30,11 @@ namespace Example
             SetDefault("TOY_INDEX_FOLDER", Path.Combine(Path.GetTempPath(), "game-example", "toy-index"));
             ToyIndexServer toyIndex = new ToyIndexServer(Environment.GetEnvironmentVariable("TOY_INDEX_FOLDER"));
             OnlineToyDatabase.IndexUrl = toyIndex.IndexUrl;
+            LicenceServer licenceServer = new LicenceServer();
+            LearnAndPlayServer learnAndPlayServer = new LearnAndPlayServer();
+            UnlockScenes.LicensingEndpoint = licenceServer.Endpoint;
+            UnlockScenes.LearnAndPlayEndpoint = learnAndPlayServer.Endpoint;
+            UnlockScenes.LearnAndPlayAccountId = "example-account";
             Application.logMessageReceived += (condition, stack, type) =>
             {
                 if (!condition.StartsWith("Scene load progress")) { Console.WriteLine("[" + type + "] " + condition); }

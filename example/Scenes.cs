@@ -78,6 +78,8 @@ namespace Example
                     button.onClick.AddPersistentListener(pageButton, "ChangePage", page);
                 });
             }
+
+            UnlockScenes.BuildMainMenu();
         }
 
         /// <summary>Makes an inactive object, sets its fields, then activates it as a loaded scene does.</summary>

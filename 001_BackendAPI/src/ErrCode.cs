@@ -64,6 +64,7 @@ public enum ErrCode
     SYS_PARAMS_NOT_ENOUGH = 1001,
     SYS_MSG_TYPE_INVALID = 1002,
     SYS_ERR_CODE_INVALID = 1003,
+    SYS_MASTER_DATA_INFO_NOT_FOUND = 1004,
 
     //1100~ #: App Error
     APP_REQUIRED = 1101,
@@ -85,6 +86,9 @@ public enum ErrCode
     /// Logging failures take their own 1400 block.
     /// </summary>
     LOGS_PUT_ITEM_FAILED = 1401,
+
+    // Legacy ObteNex licence registration
+    LEGACY_OBTENEX_TOO_MANY_DEVICES = 1501,
 
     /// <summary>
     /// END caps the custom range, so new codes go below 9999.

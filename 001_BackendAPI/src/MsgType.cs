@@ -124,6 +124,10 @@ public enum MsgType
     NOTICE_MESSAGE_REQ = 2501,
     NOTICE_MESSAGE_ACK = 2501,
 
+    // Legacy ObteNex licence registration
+    LEGACY_OBTENEX_REGISTER_REQ = 2601,
+    LEGACY_OBTENEX_REGISTER_ACK = 2602,
+
     /// <summary>
     /// END is zero, unlike ErrCode.END, so a default MsgType reads as END rather than as a real
     /// message.
