@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using CalmScript;
 using Devices;
 using ObteNex;
 using Server;
@@ -13,7 +14,7 @@ namespace Example
     /// <summary>
     /// Plays Unity's part for the game's scripts: builds the first scene, calls the
     /// [RuntimeInitializeOnLoadMethod] methods, runs frames and turns each typed line into host
-    /// input, printing the log. Lines: a key name (Escape), "click NAME", "pen ...", "nfc1 ...", "nfc2 ...", "frames N", "quit".
+    /// input, printing the log. Lines: a key name (Escape), "click NAME", "license KEY", "pen ...", "nfc1 ...", "nfc2 ...", "frames N", "quit".
     /// </summary>
     public static class Program
     {
@@ -40,6 +41,7 @@ namespace Example
                 if (!condition.StartsWith("Scene load progress")) { Console.WriteLine("[" + type + "] " + condition); }
             };
 
+            ScriptChannel.FindOrCreate("Information").EventReceived += (name, values) => Console.WriteLine("[Information] " + name + ": " + string.Join(", ", values));
             EngineHost.Reset(Scenes.MainMenuScene);
             Scenes.RegisterAll();
             Scenes.BuildMainMenu();
@@ -72,6 +74,10 @@ namespace Example
             else if (command == "pen" || command == "nfc1" || command == "nfc2")
             {
                 Scan(command, argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            }
+            else if (command == "license")
+            {
+                UnlockScenes.EnterLicenceKey(argument);
             }
             else if (command == "frames")
             {

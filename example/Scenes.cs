@@ -55,6 +55,7 @@ namespace Example
             Spawn<MainMenu>("MainMenu", menu =>
             {
                 menu.gameObject.AddComponent<BackendAPI.BackendCallbacksInvoker>();
+                EngineHost.SetField(menu.gameObject.AddComponent<OidMenuController>(), "mainMenu", menu);
                 AudioSource source = menu.gameObject.AddComponent<AudioSource>();
                 EngineHost.SetField(menu, "changePageAudio", source);
                 EngineHost.SetField(menu, "changePageAudioClip", pageClip);

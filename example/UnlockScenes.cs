@@ -1,13 +1,14 @@
 using ObteNex;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
 {
     /// <summary>
     /// The unlock sources and the exit menu as the first scene holds them: Licensing with its
-    /// backend, the Learn&amp;Play subscription with its backend, and the exit menu with its two
-    /// dialogs. The server URLs are the serialized fields the host points at the stand-ins.
+    /// backend, the Learn&amp;Play subscription with its backend, the pen unlock, the licence-key
+    /// popup (its input field and submit button), and the exit menu with its two dialogs. The server URLs are the serialized fields the host points at the stand-ins.
     /// </summary>
     public static class UnlockScenes
     {
@@ -38,6 +39,18 @@ namespace Example
                 EngineHost.SetField(subscription, "testAccountID", LearnAndPlayAccountId);
             });
 
+            Scenes.Spawn<PenConnectUnlock>("PenConnectUnlock");
+
+            Scenes.Spawn<SecretCodePopup>("SecretCodePopup", popup =>
+            {
+                GameObject input = new GameObject("SecretCodeInput");
+                input.transform.SetParent(popup.transform, false);
+                EngineHost.SetField(popup, "secretCodeInput", input.AddComponent<InputField>());
+                GameObject submit = new GameObject("Button_SecretCodeSubmit");
+                submit.transform.SetParent(popup.transform, false);
+                submit.AddComponent<Button>().onClick.AddPersistentListener(popup, "OnSubmitButton");
+            });
+
             Scenes.Spawn<ExitMenu>("ExitMenu", exitMenu =>
             {
                 GameObject exitDialog = Dialog(exitMenu, "ExitDialog", "Button_ExitQuit", "ExitApplication", "Button_ExitCancel");
@@ -50,6 +63,13 @@ namespace Example
                 EngineHost.SetField(exitMenu, "defaultExitSelectable", exitDialog.transform.GetChild(1).GetComponent<Button>());
                 EngineHost.SetField(exitMenu, "defaultLauncherSelectable", launcherDialog.transform.GetChild(1).GetComponent<Button>());
             });
+        }
+
+        /// <summary>Host input: types the licence key into the popup's field and clicks its submit button.</summary>
+        public static void EnterLicenceKey(string key)
+        {
+            GameObject.Find("SecretCodeInput").GetComponent<InputField>().text = key;
+            EventSystem.Click("Button_SecretCodeSubmit");
         }
 
         /// <summary>An inactive dialog under the exit menu: a confirm button calling the method and a cancel button closing it.</summary>

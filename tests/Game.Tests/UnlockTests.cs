@@ -1,7 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
+using CalmScript;
+using Devices;
 using Example;
 using ObteNex;
 using Server;
+using Toys;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -24,6 +28,7 @@ namespace Game.Tests
             UnlockScenes.LicensingEndpoint = licenceServer.Endpoint;
             UnlockScenes.LearnAndPlayEndpoint = learnAndPlayServer.Endpoint;
             UnlockScenes.LearnAndPlayAccountId = "acc-1";
+            Pen.Disconnect();
         }
 
         private void BuildMainMenu()
@@ -39,24 +44,75 @@ namespace Game.Tests
             UnlockScenes.LicensingEndpoint = UnlockScenes.LearnAndPlayEndpoint = UnlockScenes.LearnAndPlayAccountId = string.Empty;
             AndroidJavaObject.SetAnswer(UrlSchemePlugin, "IsInstalled", args => false);
             typeof(Application).GetProperty("QuitRequested").SetValue(null, false);
+            Pen.Disconnect();
             licenceServer.Dispose();
             learnAndPlayServer.Dispose();
         }
 
+        /// <summary>An OID receiver subscribed after the menu's controller: it gets the scans the controller leaves.</summary>
+        private sealed class LaterReceiver : IOIDEventReceiver
+        {
+            public readonly List<uint> Oids = new List<uint>();
+            public string ReceiverName { get { return "LaterReceiver"; } }
+            public void OnOIDScanned(OIDEventData oidData, out bool consumeEvent) { Oids.Add(oidData.oid); consumeEvent = false; }
+            public void OnMappedOIDScan(uint mappedID, out bool consumeEvent) { consumeEvent = false; }
+        }
+
+        /// <summary>Popups sent on the channel "Information", as "event: text, type".</summary>
+        private static List<string> InformationPopups()
+        {
+            List<string> popups = new List<string>();
+            ScriptChannel.FindOrCreate("Information").EventReceived += (name, args) => popups.Add(name + ": " + string.Join(", ", args));
+            return popups;
+        }
+
         [Fact]
-        public void LicenceServerRefusesAWellFormedKeyAndNothingUnlocks()
+        public void LicenceKeyIsCheckedThenRefusedByTheServerAndNothingUnlocks()
         {
             BuildMainMenu();
-            string reason = null;
-            Licensing.Instance.OnCompleted += (ok, message, value) => reason = ok ? "unlocked" : message;
-            Licensing.Instance.RegisterLicenseKey("AB1-CD2-EF3");
-            Assert.True(EngineHost.RunUntil(() => reason != null, 600));
+            List<string> popups = InformationPopups();
+            UnlockScenes.EnterLicenceKey("ab1-cd2-ef3");
+            UnlockScenes.EnterLicenceKey("");
+            EngineHost.Frames(30);
+            Assert.Equal(new[] { "InformationPopup: Please enter the license key in the correct format., warning" }, popups.Distinct());
+            Assert.Empty(licenceServer.Http.Requests);
 
-            Assert.Equal("INVALID_LICENSE", reason);
-            Assert.Contains("\"licenseKey\":\"AB1-CD2-EF3\"", licenceServer.Http.Requests.Single().BodyText);
-            Assert.Contains("\"msgType\":2601", licenceServer.Http.Requests.Single().BodyText);
+            popups.Clear();
+            UnlockScenes.EnterLicenceKey("AB1-CD2-EF3");
+            Assert.True(EngineHost.RunUntil(() => popups.Contains("HideProgress: "), 600));
+            Assert.Equal("DisplayProgress: Registering the license key...", popups[0]);
+            Assert.Equal("InformationPopup: This license key is not valid., error", popups[1]);
+            string body = licenceServer.Http.Requests.Single().BodyText;
+            Assert.Contains("\"licenseKey\":\"AB1-CD2-EF3\"", body);
+            Assert.Contains("\"deviceId\":\"" + SystemInfo.deviceUniqueIdentifier + "\"", body);
+            Assert.Contains("\"msgType\":2601", body);
+
+            popups.Clear();
+            licenceServer.Refusal = LicenceServer.TooManyDevices;
+            UnlockScenes.EnterLicenceKey("AB1-CD2-EF3");
+            Assert.True(EngineHost.RunUntil(() => popups.Contains("HideProgress: "), 600));
+            Assert.Contains("InformationPopup: This license key is already used on too many devices., error", popups);
             Assert.False(Licensing.Instance.LicenseUnlocked);
             Assert.False(PlayerPrefs.HasKey("DeviceRegInfo"));
+        }
+
+        [Fact]
+        public void LicensingNodeBranchesOnTheStoredLicence()
+        {
+            BuildMainMenu();
+            ScriptExecutor executor = Spawn<ScriptExecutor>("Graph");
+            LicensingGetUnlocked node = new LicensingGetUnlocked();
+            executor.Execute(node);
+            Assert.False(node.BranchTaken);
+
+            // A device registered on an earlier run: the flag stored then is restored at start.
+            PlayerPrefs.SetString("DeviceRegInfo", "True");
+            EngineHost.Reset(Scenes.MainMenuScene);
+            BuildMainMenu();
+            executor = Spawn<ScriptExecutor>("Graph");
+            node = new LicensingGetUnlocked();
+            executor.Execute(node);
+            Assert.True(node.BranchTaken);
         }
 
         [Fact]
@@ -89,6 +145,51 @@ namespace Game.Tests
             Assert.Contains(Log, l => l.StartsWith("Error: Login Error: HTTP/1.1 500"));
             Assert.False(LearnAndPlaySubscription.Instance.IsSubscribed);
             Assert.False(PlayerPrefs.HasKey("LearnAndPlayExpireDate"));
+        }
+
+        [Fact]
+        public void PenScanOfAMenuCodeOpensItsPageAndAScanDuringALoadIsConsumed()
+        {
+            BuildMainMenu();
+            LaterReceiver later = new LaterReceiver();
+            OIDScanEventManager.SubscribeReadEvents(later);
+            Pen.Connect();
+            Assert.True(Pen.ScanOid((uint)OidType.Game05));
+            Assert.True(EngineHost.RunUntil(() => MainMenu.Instance.CurrentMenuPage == MainMenu.MenuPage.GameBalloon && !LoadingOverlay.Instance.IsTransitioning, 600));
+            Pen.ScanOid((uint)OidType.AppIcon);
+            Assert.True(EngineHost.RunUntil(() => MainMenu.Instance.CurrentMenuPage == MainMenu.MenuPage.Home && !LoadingOverlay.Instance.IsTransitioning, 600));
+            Assert.Empty(later.Oids);
+
+            MainMenu.Instance.ChangePage(MainMenu.MenuPage.VideoChant);
+            Pen.ScanOid((uint)OidType.Game01);
+            Pen.ScanOid(5000);
+            EngineHost.Frame();
+            Assert.Contains("Log: Change page because of OID scan: Game01 GameSnowman", Log);
+            Assert.Contains("Warning: Scene loading already in progress.", Log);
+            Assert.Equal(new uint[] { 5000 }, later.Oids);
+            Assert.True(EngineHost.RunUntil(() => MainMenu.Instance.CurrentMenuPage == MainMenu.MenuPage.VideoChant, 600));
+            EngineHost.Frames(200);
+            Assert.Equal(MainMenu.MenuPage.VideoChant, MainMenu.Instance.CurrentMenuPage);
+            OIDScanEventManager.UnsubscribeReadEvents(later);
+        }
+
+        [Fact]
+        public void PenNodeReportsAConnectionByEventOrByPolling()
+        {
+            BuildMainMenu();
+            ScriptExecutor executor = Spawn<ScriptExecutor>("Graph");
+            PenConnectUnlockGetPenHasBeenConnected node = new PenConnectUnlockGetPenHasBeenConnected();
+            executor.Execute(node);
+            Assert.Equal(false, node.GetOutput("penHasBeenConnected"));
+            Pen.Connect();
+            executor.Execute(node);
+            Assert.Equal(true, node.GetOutput("penHasBeenConnected"));
+
+            // Connected before the unlock exists: the 2.5 s poll finds it.
+            EngineHost.Reset(Scenes.MainMenuScene);
+            BuildMainMenu();
+            Assert.False(PenConnectUnlock.Instance.PenHasBeenConnected);
+            Assert.True(EngineHost.RunUntil(() => PenConnectUnlock.Instance.PenHasBeenConnected, 200));
         }
 
         [Fact]
