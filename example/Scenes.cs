@@ -27,7 +27,7 @@ namespace Example
             EngineHost.RegisterScene(MainMenuScene, scene => BuildMainMenu());
             foreach (string page in new[] { "Scenes/ChantMenu", "Scenes/SingMenu", "Scenes/DanceMenu", "Scenes/ReadAlongMenu", "Scenes/StorybooksMenu", "Scenes/MiniGamesMenu" })
             {
-                EngineHost.RegisterScene(page, scene => { Spawn<GoToMainMenu>("GoToMainMenu"); ContentScenes.BuildContentMenu(scene); });
+                EngineHost.RegisterScene(page, scene => { Spawn<GoToMainMenu>("GoToMainMenu"); ContentScenes.BuildContentMenu(scene); UnlockScenes.BuildUnlockableMenu(scene); });
             }
             EngineHost.RegisterScene("Scenes/VideoPlayerScene", scene => Spawn<GoToVideoMenu>("GoToVideoMenu"));
             ContentScenes.RegisterAll();

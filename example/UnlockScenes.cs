@@ -1,6 +1,7 @@
 using ObteNex;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
@@ -62,6 +63,29 @@ namespace Example
                 EngineHost.SetField(exitMenu, "homeButton", home.AddComponent<Button>());
                 EngineHost.SetField(exitMenu, "defaultExitSelectable", exitDialog.transform.GetChild(1).GetComponent<Button>());
                 EngineHost.SetField(exitMenu, "defaultLauncherSelectable", launcherDialog.transform.GetChild(1).GetComponent<Button>());
+            });
+        }
+
+        /// <summary>The page whose books are locked until an unlock source opens them.</summary>
+        public const string LockedMenuScene = "Scenes/StorybooksMenu";
+
+        /// <summary>
+        /// Adds to the locked page (called by the page's builder, after its content menu) an
+        /// UnlockableMenu over the page's books; each book's lock icon is a button showing the store.
+        /// </summary>
+        public static void BuildUnlockableMenu(Scene scene)
+        {
+            if (scene.path != LockedMenuScene) { return; }
+            MenuItemBook[] books = Object.FindObjectsOfType<MenuItemBook>();
+            foreach (MenuItemBook book in books)
+            {
+                book.LockObject.AddComponent<Button>().onClick.AddPersistentListener(book, "OnLockClicked");
+            }
+            Scenes.Spawn<UnlockableMenu>("UnlockableMenu", menu =>
+            {
+                EngineHost.SetField(menu, "allProductsId", Scenes.PurchasingProducts[0]);
+                EngineHost.SetField(menu, "productId", "storybooks");
+                EngineHost.SetField(menu, "unlockableItems", books);
             });
         }
 

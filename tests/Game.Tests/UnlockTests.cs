@@ -7,6 +7,7 @@ using ObteNex;
 using Server;
 using Toys;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -190,6 +191,56 @@ namespace Game.Tests
             BuildMainMenu();
             Assert.False(PenConnectUnlock.Instance.PenHasBeenConnected);
             Assert.True(EngineHost.RunUntil(() => PenConnectUnlock.Instance.PenHasBeenConnected, 200));
+        }
+
+        /// <summary>Opens the page of locked books and returns its book.</summary>
+        private static MenuItemBook OpenLockedPage()
+        {
+            MainMenu.Instance.ChangePage(MainMenu.MenuPage.BookStory);
+            Assert.True(EngineHost.RunUntil(() => MainMenu.Instance.CurrentMenuPage == MainMenu.MenuPage.BookStory && Object.FindObjectOfType<UnlockableMenu>() != null, 600));
+            return Object.FindObjectOfType<MenuItemBook>();
+        }
+
+        private static bool IsOpen(MenuItemBook book) { return book.Button.interactable && !book.LockObject.activeSelf; }
+
+        [Fact]
+        public void ItemsStayLockedUntilAPenConnectsAndALockClickShowsTheStore()
+        {
+            BuildMainMenu();
+            EngineHost.Frames(300);
+            MenuItemBook book = OpenLockedPage();
+            Assert.False(IsOpen(book));
+            Assert.True(book.LockObject.activeSelf);
+
+            List<string> store = new List<string>();
+            Object.FindObjectsOfType<ScriptActorLink>().Single(a => a.ActorName == "PurchasingUI").EventReceived += (name, args) => store.Add(name);
+            Assert.True(EventSystem.Click("Lock_Forest"));
+            Assert.Equal(new[] { "ProductListing_Show" }, store);
+
+            Purchasing.Instance.PurchaseProduct(Scenes.PurchasingProducts[0]);
+            EngineHost.Frames(10);
+            Assert.False(IsOpen(book));
+
+            Pen.Connect();
+            Assert.True(IsOpen(book));
+        }
+
+        [Fact]
+        public void IapSwitchedOffOrAPurchaseUnlocksTheItems()
+        {
+            BuildMainMenu();
+            MenuItemBook book = OpenLockedPage();
+            UnlockableMenu menu = Object.FindObjectOfType<UnlockableMenu>();
+            EngineHost.SetField(menu, "iapEnabled", false);
+            menu.RefreshUnlockedStatus();
+            Assert.True(IsOpen(book));
+
+            EngineHost.SetField(menu, "iapEnabled", true);
+            menu.RefreshUnlockedStatus();
+            Assert.False(IsOpen(book));
+            ((StandInStore)EngineHost.GetField(Purchasing.Instance, "storeController")).SellForTest(Scenes.PurchasingProducts[0]);
+            Purchasing.Instance.PurchaseProduct(Scenes.PurchasingProducts[0]);
+            Assert.True(EngineHost.RunUntil(() => IsOpen(book), 60));
         }
 
         [Fact]
