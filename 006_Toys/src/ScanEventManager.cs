@@ -61,9 +61,9 @@ namespace Toys
 		{
 			this.nfcChannel = Communicator.FindOrCreateChannel(NFC_CHANNEL_NAME);
 			this.bleChannel = Communicator.FindOrCreateChannel(BLE_CHANNEL_NAME);
-			// PreventSleep is looked up, not created, so it may stay null; Update checks for that
-			// before broadcasting.
-			this.preventSleep = Communicator.FindChannel("PreventSleep");
+			// PreventSleep is created here if the sleep component has not created it yet, so scans
+			// keep the display awake from the start.
+			this.preventSleep = Communicator.FindOrCreateChannel("PreventSleep");
 		}
 
 		void OnDestroy()

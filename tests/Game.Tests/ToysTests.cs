@@ -259,7 +259,6 @@ namespace Game.Tests
         [Fact]
         public void HandledScansSendMessageOneOnPreventSleep()
         {
-            Communicator.FindOrCreateChannel("PreventSleep");
             BusListener sleep = new BusListener();
             ComUser user = Communicator.RegisterUser("SleepPlugin", sleep);
             SubscribeAll();

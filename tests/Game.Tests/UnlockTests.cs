@@ -44,7 +44,6 @@ namespace Game.Tests
             base.Dispose();
             UnlockScenes.LicensingEndpoint = UnlockScenes.LearnAndPlayEndpoint = UnlockScenes.LearnAndPlayAccountId = string.Empty;
             AndroidJavaObject.SetAnswer(UrlSchemePlugin, "IsInstalled", args => false);
-            typeof(Application).GetProperty("QuitRequested").SetValue(null, false);
             Pen.Disconnect();
             licenceServer.Dispose();
             learnAndPlayServer.Dispose();
