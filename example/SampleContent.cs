@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using LibraryContent;
 using UnityEngine;
 
@@ -8,7 +7,7 @@ namespace Example
     /// <summary>
     /// Stands for the content that a bundle's scene carries (content is made apart from these
     /// scripts, against LibraryContent): it takes loadSeconds to load its own things, then reports
-    /// that it has finished loading to the application registered as its IContentApplication; its
+    /// through ContentApplication that it has finished loading; its
     /// Finish (the content's own last button) reports it finished through ContentApplication.
     /// </summary>
     public class SampleContent : MonoBehaviour
@@ -19,11 +18,7 @@ namespace Example
         private IEnumerator Start()
         {
             yield return new WaitForSeconds(loadSeconds);
-            IContentApplication application = FindObjectsOfType<MonoBehaviour>().OfType<IContentApplication>().FirstOrDefault();
-            if (application != null)
-            {
-                application.IsContentFinishedLoading = true;
-            }
+            ContentApplication.IsContentFinishedLoading = true;
         }
 
         /// <summary>The content is done: the application returns to where it was.</summary>

@@ -37,6 +37,20 @@ namespace LibraryContent
 		}
 
 		/// <summary>
+		/// Whether the content has finished loading; the content sets it once it can be shown, so
+		/// the application hides its loading screen. False without an implementation.
+		/// </summary>
+		public static bool IsContentFinishedLoading
+		{
+			get { return contentApplication != null && contentApplication.IsContentFinishedLoading; }
+			set
+			{
+				if (contentApplication != null)
+					contentApplication.IsContentFinishedLoading = value;
+			}
+		}
+
+		/// <summary>
 		/// Reports that the content finished. Without an implementation, it is only logged.
 		/// </summary>
 		public static void ReportFinished ()

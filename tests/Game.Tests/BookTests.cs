@@ -151,7 +151,9 @@ namespace Game.Tests
         public void PageIsReadAloudWithTheWordHighlightFollowingTheAudio()
         {
             Book.Mode = Book.ReadMode.ReadToMe;
+            ContentApplicationTalk player = Spawn<ContentApplicationTalk>("ContentApplicationTalk");
             OpenBook(2);
+            Assert.True(player.IsContentFinishedLoading);
             BookPage page = CurrentPage;
             Assert.Equal(1, ((Texture2D)page.GetComponent<RawImage>().texture).width);
             Assert.True(readPanel.IsReading);

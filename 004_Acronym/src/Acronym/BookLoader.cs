@@ -160,6 +160,11 @@ namespace Acronym
             holderPages[target] = index;
             yield return StartCoroutine(holder.LoadAndInitialize(useResourcesInsteadOfAssetbundles));
             loadingPanel.SetActive(false);
+            if (first)
+            {
+                // The book can be shown: the player hides its loading screen.
+                LibraryContent.ContentApplication.IsContentFinishedLoading = true;
+            }
 
             if (!first)
             {
