@@ -121,6 +121,7 @@ namespace Game.Tests
         public void RestartReloadsTheContentAndReportFinishedReturns()
         {
             PlayOcean();
+            Assert.Equal("Record", LibraryContent.ContentApplication.GetLocalizatedText("BOOKS_RECORD"));
             GameObject firstContent = GameObject.Find("Content");
             Assert.True(EventSystem.Click("Button_Restart"));
             EngineHost.Frames(3);
