@@ -33,18 +33,10 @@ namespace CalmScript
             return isSet;
         }
 
-        /// <summary>
-        /// Gives the port its value, as the graph does before the node runs.
-        /// </summary>
-        public void SetValue(T newValue)
-        {
-            value = newValue;
-            isSet = true;
-        }
-
         void IInputPort.SetValue(object newValue)
         {
-            SetValue((T)newValue);
+            value = (T)newValue;
+            isSet = true;
         }
 
         public static implicit operator T(InputPort<T> port)
@@ -59,7 +51,6 @@ namespace CalmScript
     public class ArrayInputPort<T> : IInputPort
     {
         private T[] values = new T[0];
-        private bool isSet;
 
         /// <summary>
         /// The connected values.
@@ -69,31 +60,14 @@ namespace CalmScript
             return values;
         }
 
-        /// <summary>
-        /// Whether a graph has given the port its values.
-        /// </summary>
-        public bool IsSet()
-        {
-            return isSet;
-        }
-
-        /// <summary>
-        /// Gives the port its values, as the graph does before the node runs.
-        /// </summary>
-        public void SetValue(params T[] newValues)
-        {
-            values = newValues;
-            isSet = true;
-        }
-
         void IInputPort.SetValue(object newValue)
         {
-            SetValue((T[])newValue);
+            values = (T[])newValue;
         }
     }
 
     /// <summary>
-    /// An input port whose value is set by name from a graph.
+    /// An input port, given its value by name as the graph does before the node runs.
     /// </summary>
     internal interface IInputPort
     {

@@ -10,16 +10,6 @@ namespace CalmScript
     {
         private static readonly Dictionary<string, ScriptChannel> channels = new Dictionary<string, ScriptChannel>();
 
-        private ScriptChannel(string name)
-        {
-            Name = name;
-        }
-
-        /// <summary>
-        /// Name of the channel.
-        /// </summary>
-        public string Name { get; private set; }
-
         /// <summary>
         /// Receives each event broadcast: its name and arguments.
         /// </summary>
@@ -33,7 +23,7 @@ namespace CalmScript
             ScriptChannel channel;
             if (!channels.TryGetValue(name, out channel))
             {
-                channel = new ScriptChannel(name);
+                channel = new ScriptChannel();
                 channels.Add(name, channel);
             }
             return channel;
