@@ -55,7 +55,7 @@ namespace Game.Tests
             Assert.Same(book.bookPages[0], book.Right.texture);
             Input.mousePosition = new Vector3(700, 300);
             EngineHost.Frame();
-            Assert.Equal(new Vector3(-260, -240, 0), book.Corner);
+            Assert.Equal(new Vector3(-260, -240, 0), (Vector3)EngineHost.GetField(book, "corner"));
 
             Input.SetTouches();
             EngineHost.Frame();
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.False(book.Right.raycastTarget);
             EngineHost.Frames(40);
             Assert.True(book.IsPageDragging);
-            Assert.True(Vector3.Distance(new Vector3(240, -210, 0), book.Corner) < 0.01f);
+            Assert.True(Vector3.Distance(new Vector3(240, -210, 0), (Vector3)EngineHost.GetField(book, "corner")) < 0.01f);
 
             Assert.True(EngineHost.RunUntil(() => !book.IsPageDragging, 60));
             Assert.True(EngineHost.RunUntil(() => book.Conductor == null, 60));

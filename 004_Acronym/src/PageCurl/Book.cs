@@ -94,14 +94,6 @@ namespace PageCurl
         }
 
         /// <summary>
-        /// Where the dragged corner is, in the book's local space.
-        /// </summary>
-        public Vector3 Corner
-        {
-            get { return corner; }
-        }
-
-        /// <summary>
         /// Drags the corner of the right page to a point in the book's local space.
         /// </summary>
         public void DragRightPageToPoint(Vector3 point)
@@ -123,16 +115,13 @@ namespace PageCurl
         /// </summary>
         public void DragRightPageToPointer()
         {
-            BeginUserDrag(true);
-        }
+            if (!interactable || IsActive)
+            {
+                return;
+            }
 
-        /// <summary>
-        /// Starts a user drag of the left page, which follows the pointer; a hotspot's BeginDrag
-        /// calls it.
-        /// </summary>
-        public void DragLeftPageToPointer()
-        {
-            BeginUserDrag(false);
+            Conductor = this;
+            DragPageToPoint(true, PointerPoint());
         }
 
         /// <summary>
@@ -149,17 +138,6 @@ namespace PageCurl
             IsActive = true;
             releaseFrom = corner;
             releaseTimer = 0f;
-        }
-
-        private void BeginUserDrag(bool right)
-        {
-            if (!interactable || IsActive)
-            {
-                return;
-            }
-
-            Conductor = this;
-            DragPageToPoint(right, PointerPoint());
         }
 
         private void DragPageToPoint(bool right, Vector3 point)
