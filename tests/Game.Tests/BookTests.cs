@@ -147,6 +147,16 @@ namespace Game.Tests
             get { return Object.FindObjectsOfType<BookPageController>().Single(h => h.ActivePageEquals(CurrentPage)); }
         }
 
+        private static AudioSource Sentence
+        {
+            get { return ((BookAudioChannel)EngineHost.GetField(Book.Audio, "sentenceChannel")).GetComponent<AudioSource>(); }
+        }
+
+        private static bool TurningForward
+        {
+            get { return (bool)EngineHost.GetField(Book.PageTurn, "forward"); }
+        }
+
         [Fact]
         public void PageIsReadAloudWithTheWordHighlightFollowingTheAudio()
         {
@@ -157,24 +167,23 @@ namespace Game.Tests
             BookPage page = CurrentPage;
             Assert.Equal(1, ((Texture2D)page.GetComponent<RawImage>().texture).width);
             Assert.True(readPanel.IsReading);
-            Assert.Equal("p0s0", Book.Audio.SentenceChannel.Clip.name);
+            Assert.Equal("p0s0", Sentence.clip.name);
 
             Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceTime >= 0.35f, 60));
-            Assert.Equal(1, page.texts[0].HighlightedWord);
             Assert.Equal("The <color=#FF0000FF>cat</color> sat", page.texts[0].GetComponent<Text>().text);
 
-            Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceChannel.Clip.name == "p0s1", 120));
+            Assert.True(EngineHost.RunUntil(() => Sentence.clip.name == "p0s1", 120));
             Assert.True(EngineHost.RunUntil(() => !readPanel.IsReading, 120));
             Assert.True(nextHighlight.activeSelf);
 
             CurrentHolder.Restart();
             EngineHost.Frame();
-            Assert.Equal("p0s0", Book.Audio.SentenceChannel.Clip.name);
+            Assert.Equal("p0s0", Sentence.clip.name);
             Assert.True(Book.Audio.IsSentencePlaying);
 
             CurrentHolder.StopReading(0.5f);
             EngineHost.Frames(10);
-            Assert.InRange(Book.Audio.SentenceChannel.Volume, 0.1f, 0.9f);
+            Assert.InRange(Sentence.volume, 0.1f, 0.9f);
             Assert.True(EngineHost.RunUntil(() => !Book.Audio.IsSentencePlaying, 40));
             Assert.Equal("The cat sat", page.texts[0].GetComponent<Text>().text);
         }
@@ -189,8 +198,8 @@ namespace Game.Tests
 
             Assert.True(EventSystem.Click("Next"));
             Assert.True(EngineHost.RunUntil(() => Book.PageTurn.IsTurning, 30));
-            Assert.True(Book.PageTurn.IsTurningForward);
-            Assert.NotNull(Book.PageTurn.RenderTexture);
+            Assert.True(TurningForward);
+            Assert.NotNull(EngineHost.GetField(Book.PageTurn, "renderTexture"));
             Assert.True(EngineHost.RunUntil(() => !loader.IsLoading, 100));
             Assert.Equal(1, loader.CurrentPageIndex);
             Assert.True(prev.activeSelf && next.activeSelf);
@@ -202,7 +211,7 @@ namespace Game.Tests
 
             EventSystem.Click("Previous");
             Assert.True(EngineHost.RunUntil(() => Book.PageTurn.IsTurning, 30));
-            Assert.False(Book.PageTurn.IsTurningForward);
+            Assert.False(TurningForward);
             Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 1 && !loader.IsLoading, 100));
             Assert.True(next.activeSelf);
         }
@@ -250,7 +259,7 @@ namespace Game.Tests
             thumbnails.Show();
             items[0].GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Book.PageTurn.IsTurning, 30));
-            Assert.False(Book.PageTurn.IsTurningForward);
+            Assert.False(TurningForward);
             Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 0 && !loader.IsLoading, 100));
         }
 
@@ -277,7 +286,7 @@ namespace Game.Tests
 
             recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
             Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 120));
-            Assert.Equal("Recording", Book.Audio.SentenceChannel.Clip.name);
+            Assert.Equal("Recording", Sentence.clip.name);
             recordPanel.UseNewClip();
 
             string path = Recording.GetFullRecordingPath(0, 1);
@@ -291,13 +300,13 @@ namespace Game.Tests
             Assert.False(recordPanel.gameObject.activeSelf);
 
             CurrentHolder.StartReading();
-            Assert.True(EngineHost.RunUntil(() => Book.Audio.SentenceChannel.Clip.name == "page00_paragraph01", 120));
+            Assert.True(EngineHost.RunUntil(() => Sentence.clip.name == "page00_paragraph01", 120));
 
             // The existing take: played, kept, or replaced by a new one.
             recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
             Assert.True(GameObject.Find("m_existingAudioWidget").activeSelf);
             recordPanel.PlayExistingClip();
-            Assert.Equal("page00_paragraph01", Book.Audio.SentenceChannel.Clip.name);
+            Assert.Equal("page00_paragraph01", Sentence.clip.name);
             recordPanel.UseExistingClip();
             Assert.False(recordPanel.gameObject.activeSelf);
             recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
@@ -355,7 +364,7 @@ namespace Game.Tests
             sfx.audioClip = pop;
             sfx.OnButtonClick();
             Assert.True(sfx.Channel.enabled);
-            Assert.Equal(pop, sfx.Channel.Clip);
+            Assert.Equal(pop, sfx.Channel.GetComponent<AudioSource>().clip);
 
             UIPlayAnimation anim = Add<UIPlayAnimation>(item, "m_onClickAnimation", "Wiggle");
             anim.OnButtonClick();

@@ -32,11 +32,6 @@ namespace Acronym
             get { return sentenceChannel.Time; }
         }
 
-        public BookAudioChannel SentenceChannel
-        {
-            get { return sentenceChannel; }
-        }
-
         public bool IsPaused { get; private set; }
 
         public void PlaySentence(AudioClip clip)

@@ -33,16 +33,6 @@ namespace Acronym
             get { return Source.time; }
         }
 
-        public AudioClip Clip
-        {
-            get { return Source.clip; }
-        }
-
-        public float Volume
-        {
-            get { return Source.volume; }
-        }
-
         /// <summary>
         /// A channel starts silent, so it is disabled until it plays.
         /// </summary>

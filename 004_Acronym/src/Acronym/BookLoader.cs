@@ -130,17 +130,6 @@ namespace Acronym
             }
         }
 
-        /// <summary>
-        /// The Restart button: the shown page starts over.
-        /// </summary>
-        public void RestartCurrentPage()
-        {
-            if (currentPage >= 0)
-            {
-                pageHolders[currentHolder].Restart();
-            }
-        }
-
         private IEnumerator LoadPage(int index)
         {
             IsLoading = true;

@@ -18,24 +18,6 @@ namespace Acronym
 
         public bool IsTurning { get; private set; }
 
-        public bool IsTurningForward
-        {
-            get { return forward; }
-        }
-
-        /// <summary>
-        /// How far the turn has gone, 0 to 1.
-        /// </summary>
-        public float Progress
-        {
-            get { return duration > 0f ? Mathf.Clamp01(elapsed / duration) : 1f; }
-        }
-
-        public RenderTexture RenderTexture
-        {
-            get { return renderTexture; }
-        }
-
         public void CreateRenderTexture(IRenderTextureClient textureClient)
         {
             ReleaseRenderTexture(client);

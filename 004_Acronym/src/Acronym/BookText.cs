@@ -50,14 +50,6 @@ namespace Acronym
             get { return originalText ?? UIText.text; }
         }
 
-        /// <summary>
-        /// The word highlighted now, or -1.
-        /// </summary>
-        public int HighlightedWord
-        {
-            get { return highlightedWord; }
-        }
-
         public void Initialize(BookPage bookPage)
         {
             page = bookPage;

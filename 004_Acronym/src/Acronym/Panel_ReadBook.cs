@@ -5,8 +5,8 @@ namespace Acronym
 {
     /// <summary>
     /// The reading panel: the Previous and Next buttons (hidden on the first and last page, or when
-    /// the turn method disables them), the highlight that invites turning on when the page has been
-    /// read, and the pause popup.
+    /// the turn method disables them) and the highlight that invites turning on when the page has
+    /// been read.
     /// </summary>
     public class Panel_ReadBook : Panel_Base
     {
@@ -16,8 +16,6 @@ namespace Acronym
         private Button nextButton;
         [SerializeField]
         private GameObject nextHighlight;
-        [SerializeField]
-        private GameObject pausePopup;
 
         private bool navButtonsEnabled = true;
 
@@ -52,27 +50,11 @@ namespace Acronym
         }
 
         /// <summary>
-        /// Pauses the book and shows the pause popup.
+        /// Pauses the book.
         /// </summary>
         public void Pause()
         {
             Book.Pause();
-            if (pausePopup != null)
-            {
-                pausePopup.SetActive(true);
-            }
-        }
-
-        /// <summary>
-        /// The pause popup's Continue button.
-        /// </summary>
-        public void Resume()
-        {
-            if (pausePopup != null)
-            {
-                pausePopup.SetActive(false);
-            }
-            Book.Resume();
         }
 
         /// <summary>

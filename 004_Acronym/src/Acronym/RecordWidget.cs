@@ -7,8 +7,8 @@ namespace Acronym
 {
     /// <summary>
     /// Records the child reading a paragraph: shows the text, plays the narrator's sentence first
-    /// when there is one, then records for up to the paragraph's duration or until Stop, and hands
-    /// back the take (null when nothing was recorded).
+    /// when there is one, then records for the paragraph's duration, and hands back the take (null
+    /// when nothing was recorded).
     /// </summary>
     public class RecordWidget : Panel_Base
     {
@@ -16,12 +16,10 @@ namespace Acronym
         private Text m_text;
 
         private UnityAction<AudioClip> m_onFinished;
-        private bool m_stopRequested;
 
         public void Open(int duration, string text, AudioClip originalClip, UnityAction<AudioClip> onFinished)
         {
             m_onFinished = onFinished;
-            m_stopRequested = false;
             if (m_text != null)
             {
                 m_text.text = text;
@@ -31,36 +29,23 @@ namespace Acronym
             StartCoroutine(Record(duration, originalClip));
         }
 
-        /// <summary>
-        /// Ends the recording early (the Stop button).
-        /// </summary>
-        public void StopRecording()
-        {
-            m_stopRequested = true;
-        }
-
         private IEnumerator Record(int duration, AudioClip originalClip)
         {
             if (originalClip != null)
             {
                 Book.Audio.PlaySentence(originalClip);
                 yield return null;
-                while (Book.Audio.IsSentencePlaying && !m_stopRequested)
+                while (Book.Audio.IsSentencePlaying)
                 {
                     yield return null;
                 }
-                Book.Audio.StopSentence();
             }
 
-            AudioClip recording = null;
-            if (!m_stopRequested)
+            AudioClip recording = AudioRecorder.instance.StartRecording(duration);
+            float endTime = Time.time + duration;
+            while (recording != null && Time.time < endTime)
             {
-                recording = AudioRecorder.instance.StartRecording(duration);
-                float endTime = Time.time + duration;
-                while (recording != null && !m_stopRequested && Time.time < endTime)
-                {
-                    yield return null;
-                }
+                yield return null;
             }
 
             AudioClip take = AudioRecorder.instance.StopRecording(recording);

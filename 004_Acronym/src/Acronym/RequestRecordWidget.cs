@@ -27,13 +27,5 @@ namespace Acronym
                 m_callback();
             }
         }
-
-        /// <summary>
-        /// The Close button.
-        /// </summary>
-        public void Close()
-        {
-            SetActive(false);
-        }
     }
 }

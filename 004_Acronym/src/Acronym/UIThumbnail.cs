@@ -15,11 +15,6 @@ namespace Acronym
 
         private int m_pageIndex;
 
-        public int PageIndex
-        {
-            get { return m_pageIndex; }
-        }
-
         public void Initialize(Sprite sprite, int pageIndex)
         {
             m_pageIndex = pageIndex;
