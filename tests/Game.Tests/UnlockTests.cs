@@ -102,8 +102,11 @@ namespace Game.Tests
             BuildMainMenu();
             ScriptExecutor executor = Spawn<ScriptExecutor>("Graph");
             LicensingGetUnlocked node = new LicensingGetUnlocked();
+            PenConnectUnlockGetPenHasBeenConnected onFalse = new PenConnectUnlockGetPenHasBeenConnected();
+            node.ConnectBranch(false, onFalse);
             executor.Execute(node);
             Assert.False(node.BranchTaken);
+            Assert.True(onFalse.IsDone);
 
             // A device registered on an earlier run: the flag stored then is restored at start.
             PlayerPrefs.SetString("DeviceRegInfo", "True");

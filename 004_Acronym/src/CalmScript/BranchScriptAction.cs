@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CalmScript
 {
     /// <summary>
@@ -5,17 +7,28 @@ namespace CalmScript
     /// </summary>
     public abstract class BranchScriptAction : ScriptAction
     {
+        private readonly List<ScriptAction> onTrue = new List<ScriptAction>();
+        private readonly List<ScriptAction> onFalse = new List<ScriptAction>();
+
         /// <summary>
         /// The branch taken on the last run: true, false, or null before one is taken.
         /// </summary>
         public bool? BranchTaken { get; private set; }
 
         /// <summary>
+        /// Connects a node to the true (or false) branch.
+        /// </summary>
+        public void ConnectBranch(bool branch, ScriptAction action)
+        {
+            (branch ? onTrue : onFalse).Add(action);
+        }
+
+        /// <summary>
         /// Ends the node through the true branch.
         /// </summary>
         protected void ExecuteOnTrue()
         {
-            Take(true);
+            Take(true, onTrue);
         }
 
         /// <summary>
@@ -23,13 +36,18 @@ namespace CalmScript
         /// </summary>
         protected void ExecuteOnFalse()
         {
-            Take(false);
+            Take(false, onFalse);
         }
 
-        private void Take(bool branch)
+        private void Take(bool branch, List<ScriptAction> next)
         {
             BranchTaken = branch;
+            ScriptExecutor executor = CurrentExecutor;
             SetAsDone();
+            foreach (ScriptAction action in next)
+            {
+                executor.Execute(action);
+            }
         }
     }
 }
