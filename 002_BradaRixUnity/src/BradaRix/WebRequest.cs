@@ -53,18 +53,9 @@ namespace BradaRix
 		/// <summary>
 		/// User agent sent with every request.
 		/// </summary>
-		public static string DefaultUserAgent { get; set; } = "BradaRix/1.0 (.NET " + Environment.Version + ")";
+		public static string DefaultUserAgent { get; } = "BradaRix/1.0 (.NET " + Environment.Version + ")";
 
 		public event Action<IWebRequest> Completed;
-
-		public string Method => method;
-		public string Url => url;
-
-		public int Timeout
-		{
-			get => timeout;
-			set { CheckIfAlreadySent(); timeout = value; }
-		}
 
 		public bool IsAsync
 		{
@@ -72,19 +63,6 @@ namespace BradaRix
 			set { CheckIfAlreadySent(); isAsync = value; }
 		}
 
-		public bool CloseRequestStream
-		{
-			get => closeRequestStream;
-			set { CheckIfAlreadySent(); closeRequestStream = value; }
-		}
-
-		public bool CloseResponseStream
-		{
-			get => closeResponseStream;
-			set { CheckIfAlreadySent(); closeResponseStream = value; }
-		}
-
-		public Stream RequestStream => requestStream;
 		public Stream ResponseStream => responseStream;
 
 		public long BytesToDownload { get; protected set; }
@@ -94,7 +72,6 @@ namespace BradaRix
 		public bool HasFinishedUploading { get; protected set; }
 		public bool HasFinishedDownloading { get; protected set; }
 
-		public bool IsSent => isSent;
 		public bool IsDone { get; private set; }
 		public int StatusCode { get; private set; }
 		public bool IsError { get; private set; }
@@ -175,19 +152,6 @@ namespace BradaRix
 			OnSend();
 		}
 
-		public void Abort()
-		{
-			if( !isSent || IsDone )
-			{
-				return;
-			}
-
-			OnAborted();
-			SetException( new WebException( url, WebExceptionStatus.RequestCanceled, "The request was aborted." ) );
-			SetStatusCode( 0, true );
-			SignalDone();
-		}
-
 		/// <summary>
 		/// Updates the transfer; true once the request is done, which is signalled only after the
 		/// request has written its response.
@@ -199,14 +163,9 @@ namespace BradaRix
 				return false;
 			}
 
-			SignalDone();
-			return true;
-		}
-
-		private void SignalDone()
-		{
 			IsDone = true;
 			Completed?.Invoke( this );
+			return true;
 		}
 
 		public void Dispose()
