@@ -22,18 +22,10 @@ namespace BackendAPI
             /// Creates endpoints that all point at one server.
             /// </summary>
             public Endpoints(string url)
-                : this(url, url, url)
             {
-            }
-
-            /// <summary>
-            /// Creates the three endpoints.
-            /// </summary>
-            public Endpoints(string authenticationEndpoint, string regionalEndpoint, string accountsEndpoint)
-            {
-                AuthenticationEndpoint = authenticationEndpoint;
-                RegionalEndpoint = regionalEndpoint;
-                AccountsEndpoint = accountsEndpoint;
+                AuthenticationEndpoint = url;
+                RegionalEndpoint = url;
+                AccountsEndpoint = url;
             }
 
             /// <summary>

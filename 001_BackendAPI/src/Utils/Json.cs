@@ -12,8 +12,9 @@ namespace Utils
     using System.Text.Json;
 
     /// <summary>
-    /// JSON text to and from objects. Objects are read and written by their instance fields,
-    /// public and private, matched by name; enums are numbers, DateTime is ISO 8601 text.
+    /// JSON text to and from objects: request bodies are written from JsonObject, replies are read
+    /// into objects by their instance fields, public and private, matched by name; enums are
+    /// numbers, DateTime is ISO 8601 text.
     /// </summary>
     public static class Json
     {
@@ -22,7 +23,7 @@ namespace Utils
         /// <summary>
         /// Writes a value as JSON text.
         /// </summary>
-        /// <param name="value">The value: a JsonObject, a dictionary, an array, a primitive or an object with fields.</param>
+        /// <param name="value">The value: a JsonObject or dictionary, an array, a string, a bool, an integer or an enum.</param>
         /// <returns>The JSON text.</returns>
         public static string Serialize(object value)
         {
@@ -99,33 +100,11 @@ namespace Utils
             }
             if (type == typeof(DateTime))
             {
-                string text = value as string;
-                return text != null ? DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) : DateTime.UnixEpoch.AddSeconds(Convert.ToDouble(value, CultureInfo.InvariantCulture));
+                return DateTime.Parse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
             if (type == typeof(string))
             {
                 return Convert.ToString(value, CultureInfo.InvariantCulture);
-            }
-            List<object> list = value as List<object>;
-            if (list != null && type.IsArray)
-            {
-                Type elementType = type.GetElementType();
-                Array array = Array.CreateInstance(elementType, list.Count);
-                for (int i = 0; i < list.Count; i++)
-                {
-                    array.SetValue(ConvertValue(list[i], elementType), i);
-                }
-                return array;
-            }
-            if (list != null && typeof(IList).IsAssignableFrom(type) && type.IsGenericType)
-            {
-                Type elementType = type.GetGenericArguments()[0];
-                IList result = (IList)Activator.CreateInstance(type);
-                foreach (object item in list)
-                {
-                    result.Add(ConvertValue(item, elementType));
-                }
-                return result;
             }
             JsonObject obj = value as JsonObject;
             if (obj != null && typeof(IDictionary).IsAssignableFrom(type) && type.IsGenericType)
@@ -219,7 +198,7 @@ namespace Utils
             {
                 writer.WriteNullValue();
             }
-            else if (value is string || value is char)
+            else if (value is string)
             {
                 writer.WriteStringValue(value.ToString());
             }
@@ -231,18 +210,6 @@ namespace Utils
             {
                 writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
             }
-            else if (value is ulong)
-            {
-                writer.WriteNumberValue((ulong)value);
-            }
-            else if (value is float || value is double || value is decimal)
-            {
-                writer.WriteNumberValue(Convert.ToDouble(value, CultureInfo.InvariantCulture));
-            }
-            else if (value is DateTime)
-            {
-                writer.WriteStringValue((DateTime)value);
-            }
             else if (value is IDictionary)
             {
                 writer.WriteStartObject();
@@ -253,7 +220,7 @@ namespace Utils
                 }
                 writer.WriteEndObject();
             }
-            else if (value is IEnumerable)
+            else
             {
                 writer.WriteStartArray();
                 foreach (object item in (IEnumerable)value)
@@ -261,19 +228,6 @@ namespace Utils
                     Write(writer, item);
                 }
                 writer.WriteEndArray();
-            }
-            else
-            {
-                writer.WriteStartObject();
-                for (Type t = value.GetType(); t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
-                {
-                    foreach (FieldInfo field in t.GetFields(FieldFlags))
-                    {
-                        writer.WritePropertyName(field.Name);
-                        Write(writer, field.GetValue(value));
-                    }
-                }
-                writer.WriteEndObject();
             }
         }
     }

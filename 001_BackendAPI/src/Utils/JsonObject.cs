@@ -34,13 +34,5 @@ namespace Utils
                 return false;
             }
         }
-
-        /// <summary>
-        /// Returns the object as JSON text.
-        /// </summary>
-        public override string ToString()
-        {
-            return Json.Serialize(this);
-        }
     }
 }

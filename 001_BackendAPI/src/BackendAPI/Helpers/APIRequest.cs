@@ -32,12 +32,11 @@ namespace BackendAPI.Helpers
         private readonly RequestDoneDelegate doneAction;
 
         /// <summary>
-        /// Creates a request made with the session.
+        /// Creates a request made with the session; the callers' user data is not kept.
         /// </summary>
         public APIRequest(Session session, RequestDoneDelegate doneAction, object userData)
         {
             Session = session;
-            UserData = userData;
             this.doneAction = doneAction;
         }
 
@@ -47,12 +46,7 @@ namespace BackendAPI.Helpers
         public Session Session { get; private set; }
 
         /// <summary>
-        /// Gets the caller's data.
-        /// </summary>
-        public object UserData { get; private set; }
-
-        /// <summary>
-        /// Gets or sets the priority; higher goes first.
+        /// Gets or sets the priority the caller gives; requests are sent at once, in the order made.
         /// </summary>
         public int Priority { get; set; }
 
