@@ -20,14 +20,13 @@ namespace Devices
         public static bool IsConnected { get { return device != null && device.IsConnected; } }
 
         /// <summary>Connects the pen; BLE lists it and raises DeviceConnected.</summary>
-        public static BLEDevice Connect(string name = "Pen")
+        public static void Connect()
         {
             if (!IsConnected)
             {
-                device = new BLEDevice(name);
+                device = new BLEDevice();
                 BLE.Connect(device);
             }
-            return device;
         }
 
         /// <summary>Disconnects the pen.</summary>

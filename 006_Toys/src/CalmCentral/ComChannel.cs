@@ -26,17 +26,5 @@ namespace CalmCentral
 					user.Listener.OnComMessageReceived(this, sender, messageID, args);
 			}
 		}
-
-		/// <summary>
-		/// Sends a named message from the sender to every other listening user.
-		/// </summary>
-		public void Broadcast(ComUser sender, string messageName, params object[] args)
-		{
-			foreach (ComUser user in Communicator.Listeners())
-			{
-				if (user != sender)
-					user.Listener.OnComMessageReceived(this, sender, messageName, args);
-			}
-		}
 	}
 }

@@ -29,18 +29,6 @@ namespace CalmCentral
 		}
 
 		/// <summary>
-		/// The channel of that name, or null while nobody has created it.
-		/// </summary>
-		public static ComChannel FindChannel(string name)
-		{
-			lock (channels)
-			{
-				ComChannel channel;
-				return channels.TryGetValue(name, out channel) ? channel : null;
-			}
-		}
-
-		/// <summary>
 		/// Registers a user that only sends.
 		/// </summary>
 		public static ComUser RegisterUser(string name)
