@@ -40,7 +40,7 @@ namespace Game.Tests
             EngineHost.Frames(Mathf.CeilToInt(10f / EngineHost.FrameStep));
             Assert.Single(listener.Received);
         }
-    
+
         [Fact]
         public void ExecutorRunsANodeWithItsInputsAndReadsItsOutputs()
         {
@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.True(new Vector3(1f, 2f, 2.5f) == (Vector3)node.GetOutput("Position"));
             Assert.True(new Vector3(0f, 0f, -1f) == (Quaternion)node.GetOutput("Rotation") * Vector3.up);
         }
-    
+
         [Fact]
         public void EnteringTheBookOpenedStateBroadcastsOnItsScriptChannel()
         {

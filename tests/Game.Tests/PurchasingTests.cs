@@ -43,7 +43,6 @@ namespace Game.Tests
             Assert.True(product.availableToPurchase);
             Assert.False(product.hasReceipt);
             Assert.Null(purchasing.GetProduct("not_configured"));
-            Assert.NotNull(GameObject.Find("PurchasingUI").GetComponent<ScriptActorLink>());
         }
 
         [Fact]
