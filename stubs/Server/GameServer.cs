@@ -3,7 +3,6 @@
 // Billing answers unpaid: a payment can be started but never finished, the payment list holds no
 // subscription or course, and no promo code is known, so nothing is ever granted.
 using System;
-using System.Text.RegularExpressions;
 
 namespace Server
 {
@@ -32,13 +31,6 @@ namespace Server
             Http.Map("POST", "payment/finish", r => Error(403));
             Http.Map("GET", "payment/list", r => Ack(2306, "\"subscriptionType\":0,\"subscriptionPeriodType\":0,\"courseMid\":0,\"purchasedCourses\":{}"));
             Http.Map("POST", "promocodes/activate", r => Error(404));
-        }
-
-        /// <summary>The msg number of a received JSON body, or 0.</summary>
-        public static int MessageOf(ReceivedRequest request)
-        {
-            Match m = Regex.Match(request.BodyText + "&" + request.Query, "(\"msg\"\\s*:\\s*|msg=)(\\d+)");
-            return m.Success ? int.Parse(m.Groups[2].Value) : 0;
         }
 
         private static Reply Ack(int msg, string fields = null)

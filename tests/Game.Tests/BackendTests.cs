@@ -74,7 +74,7 @@ namespace Game.Tests
             Assert.Equal(30, register.Result.PushTokenExpireDay);
             Assert.Contains("\"pushToken\":\"token\"", Last.BodyText);
             Assert.False(Await<APIRequest>(d => KakaoPush.KakaoPushDeregisterAndKakaoServerUpdate(session, "device-1", "fcm", r => d(r))).HasError);
-            Assert.Equal(1409, GameServer.MessageOf(Last));
+            Assert.Contains("\"msg\":1409", Last.BodyText);
         }
 
         [Fact]
