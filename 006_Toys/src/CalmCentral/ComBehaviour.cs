@@ -11,8 +11,14 @@ namespace CalmCentral
 	{
 		private ComUser user;
 
+		/// <summary>
+		/// Name the component registers with.
+		/// </summary>
 		protected abstract string ComName { get; }
 
+		/// <summary>
+		/// Channels whose messages reach the component.
+		/// </summary>
 		protected abstract string[] ListenChannels { get; }
 
 		protected virtual void OnEnable()
@@ -38,10 +44,16 @@ namespace CalmCentral
 			channel.Broadcast(user, messageID, args);
 		}
 
+		/// <summary>
+		/// A numbered message on one of the ListenChannels.
+		/// </summary>
 		public virtual void OnComMessageReceived(ComChannel channel, ComUser sender, int messageID, params object[] args)
 		{
 		}
 
+		/// <summary>
+		/// A named message on one of the ListenChannels.
+		/// </summary>
 		public virtual void OnComMessageReceived(ComChannel channel, ComUser sender, string messageName, params object[] args)
 		{
 		}
