@@ -27,7 +27,7 @@ namespace BradaRix.Extensions
 		/// <summary>
 		/// The header's name on the wire, e.g. "Content-Type" for ContentType.
 		/// </summary>
-		public static string GetName( this HttpRequestHeader header )
+		private static string GetName( HttpRequestHeader header )
 		{
 			return Regex.Replace( header.ToString(), "(?<=[a-z])(?=[A-Z])", "-" );
 		}
