@@ -58,10 +58,6 @@ namespace UnityEngine
 
         public string[] GetAllScenePaths() { return (string[])scenePaths.Clone(); }
 
-        public string[] GetAllAssetNames() { return assetFiles.Keys.Select(k => k.ToLowerInvariant()).ToArray(); }
-
-        public bool Contains(string name) { return FindAsset(name) != null; }
-
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
@@ -76,10 +72,6 @@ namespace UnityEngine
         }
 
         public AssetBundleRequest LoadAssetAsync(string name) { return new AssetBundleRequest(LoadAsset(name)); }
-
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest(LoadAsset<T>(name)); }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(LoadAsset(name, type)); }
 
         /// <summary>Unloads the bundle; with true, the assets loaded from it are destroyed too.</summary>
         public void Unload(bool unloadAllLoadedObjects)

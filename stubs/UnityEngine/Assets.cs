@@ -14,7 +14,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; }
     }
 
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
@@ -29,7 +28,6 @@ namespace UnityEngine
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
     }
 
     public partial class Sprite : Object
@@ -42,8 +40,6 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot };
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
     }
 
     public partial class Material : Object
@@ -66,7 +62,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
@@ -111,10 +106,7 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load<T>(path)); }
-        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
 
         public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new ResourceRequest(null); return op; }
     }
 }

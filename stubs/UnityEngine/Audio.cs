@@ -14,7 +14,6 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
-        public bool loadInBackground { get { return false; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -47,9 +46,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public float time { get; set; }
         public bool isPlaying { get { return (playing && !paused) || oneShots.Count > 0; } }
 
@@ -65,8 +61,6 @@ namespace UnityEngine
             PlayedClips.Add(clip);
         }
 
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void Stop() { playing = false; paused = false; time = 0f; oneShots.Clear(); }
         public void Pause() { paused = true; }
         public void UnPause() { paused = false; }
@@ -79,8 +73,6 @@ namespace UnityEngine
             oneShots.Add(oneShot.length);
             PlayedClips.Add(oneShot);
         }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {

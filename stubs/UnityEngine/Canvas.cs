@@ -6,7 +6,6 @@ namespace UnityEngine
 
     public sealed partial class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
     }
 }

@@ -9,10 +9,7 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
     public partial class BaseEventData
@@ -20,7 +17,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         public EventSystem currentInputModule { get; private set; }
         public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public partial class PointerEventData : BaseEventData
@@ -29,16 +25,10 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; } = 1;
         public Camera pressEventCamera { get; set; }
-        public Camera enterEventCamera { get; set; }
         public GameObject pointerPress { get; set; }
-        public bool dragging { get; set; }
     }
 
     public partial class EventSystem : UIBehaviour
@@ -54,16 +44,12 @@ namespace UnityEngine.EventSystems
 
         public int pixelDragThreshold { get; set; } = 10;
         public GameObject currentSelectedGameObject { get { return selected; } }
-        public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
 
         protected virtual void OnEnable() { if (currentSystem == null) { currentSystem = this; } }
 
         protected virtual void OnDisable() { if (ReferenceEquals(currentSystem, this)) { currentSystem = null; } }
 
         public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
-
-        public bool IsPointerOverGameObject() { return false; }
 
         /// <summary>Host call: a click on the active object of that name, delivered to its pointer handlers as Unity's input module would.</summary>
         public static bool Click(string objectName)

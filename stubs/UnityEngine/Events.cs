@@ -21,17 +21,6 @@ namespace UnityEngine.Events
         RuntimeOnly = 2
     }
 
-    public enum PersistentListenerMode
-    {
-        EventDefined,
-        Void,
-        Object,
-        Int,
-        Float,
-        String,
-        Bool
-    }
-
     [Serializable]
     public abstract partial class UnityEventBase
     {
@@ -62,7 +51,6 @@ namespace UnityEngine.Events
         public Object GetPersistentTarget(int index) { return persistent[index].target; }
         public string GetPersistentMethodName(int index) { return persistent[index].methodName; }
         public void SetPersistentListenerState(int index, UnityEventCallState state) { persistent[index].state = state; }
-        public UnityEventCallState GetPersistentListenerState(int index) { return persistent[index].state; }
 
         public abstract void RemoveAllListeners();
 
@@ -122,15 +110,7 @@ namespace UnityEngine.Events
     {
         private UnityAction<T0> listeners;
 
-        public void AddListener(UnityAction<T0> call) { listeners += call; }
-        public void RemoveListener(UnityAction<T0> call) { listeners -= call; }
         public override void RemoveAllListeners() { listeners = null; }
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            listeners?.Invoke(arg0);
-        }
     }
 
     [Serializable]
@@ -138,15 +118,7 @@ namespace UnityEngine.Events
     {
         private UnityAction<T0, T1> listeners;
 
-        public void AddListener(UnityAction<T0, T1> call) { listeners += call; }
-        public void RemoveListener(UnityAction<T0, T1> call) { listeners -= call; }
         public override void RemoveAllListeners() { listeners = null; }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            InvokePersistent(new object[] { arg0, arg1 });
-            listeners?.Invoke(arg0, arg1);
-        }
     }
 
     [Serializable]
@@ -154,14 +126,6 @@ namespace UnityEngine.Events
     {
         private UnityAction<T0, T1, T2> listeners;
 
-        public void AddListener(UnityAction<T0, T1, T2> call) { listeners += call; }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { listeners -= call; }
         public override void RemoveAllListeners() { listeners = null; }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            InvokePersistent(new object[] { arg0, arg1, arg2 });
-            listeners?.Invoke(arg0, arg1, arg2);
-        }
     }
 }

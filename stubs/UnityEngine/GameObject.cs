@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public Transform transform { get { return components.Count > 0 ? components[0] as Transform : null; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
@@ -46,11 +44,6 @@ namespace UnityEngine
                 Transform p = transform.parent;
                 return ReferenceEquals(p, null) || p.gameObject.activeInHierarchy;
             }
-        }
-
-        public SceneManagement.Scene scene
-        {
-            get { return SceneManagement.SceneManager.SceneFromHandle(transform.root.gameObject.sceneHandle); }
         }
 
         public bool CompareTag(string tag) { return this.tag == tag; }
@@ -182,16 +175,9 @@ namespace UnityEngine
             return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineHost.LiveGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
         }
 
         internal GameObject CloneHierarchy(Dictionary<Object, Object> map)

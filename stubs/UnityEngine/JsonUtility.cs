@@ -32,13 +32,6 @@ namespace UnityEngine
             return Read(node, type, null);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonObject node = JsonNode.Parse(json) as JsonObject;
-            if (node == null) { throw new ArgumentException("JSON parse error: the root is not an object."); }
-            Fill(node, objectToOverwrite);
-        }
-
         private static IEnumerable<FieldInfo> Fields(Type type)
         {
             List<FieldInfo> result = new List<FieldInfo>();

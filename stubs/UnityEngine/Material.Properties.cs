@@ -13,7 +13,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) { Vector4 v; return vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
 
         internal Material Instance()
         {

@@ -47,14 +47,6 @@ namespace UnityEngine
             return clip;
         }
 
-        public static bool IsRecording(string deviceName)
-        {
-            Take take;
-            if (!takes.TryGetValue(Key(deviceName), out take)) { return false; }
-            Fill(take);
-            return take.loop || take.written < take.clip.samples;
-        }
-
         public static int GetPosition(string deviceName)
         {
             Take take;
@@ -71,8 +63,6 @@ namespace UnityEngine
             Fill(take);
             takes.Remove(key);
         }
-
-        public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
 
         private static void Fill(Take take)
         {

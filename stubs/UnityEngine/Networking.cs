@@ -18,10 +18,7 @@ namespace UnityEngine.Networking
     public partial class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false, UseCookies = false }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
@@ -35,8 +32,6 @@ namespace UnityEngine.Networking
         private long contentLength = -1;
         private string httpStatusLine;
 
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
@@ -75,8 +70,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-
         /// <summary>A POST of the form-encoded text (no upload handler when it is empty), buffering the response.</summary>
         public static UnityWebRequest Post(string uri, string postData)
         {
@@ -93,18 +86,6 @@ namespace UnityEngine.Networking
             if (string.IsNullOrEmpty(name)) { throw new ArgumentException("Cannot set a request header with an empty name"); }
             if (value == null) { throw new ArgumentException("Cannot set a request header with a null value"); }
             requestHeaders[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            string value;
-            return requestHeaders.TryGetValue(name, out value) ? value : string.Empty;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            string value;
-            return responseHeaders != null && responseHeaders.TryGetValue(name, out value) ? value : null;
         }
 
         /// <summary>The response headers, or null before a response arrived.</summary>

@@ -30,8 +30,6 @@ namespace UnityEngine.Networking
 
         public virtual void Dispose() { }
 
-        internal float progress { get { return GetProgress(); } }
-
         internal void OnContentLength(long contentLength) { ReceiveContentLength((int)Math.Min(contentLength, int.MaxValue)); }
 
         /// <summary>Hands over one chunk of the body; false stops the transfer.</summary>
@@ -61,8 +59,6 @@ namespace UnityEngine.Networking
     {
         private readonly byte[] preallocatedBuffer;
 
-        public DownloadHandlerScript() { }
-
         /// <summary>Each ReceiveData call gets at most this buffer's length of data, in this buffer.</summary>
         public DownloadHandlerScript(byte[] preallocatedBuffer) { this.preallocatedBuffer = preallocatedBuffer; }
 
@@ -83,7 +79,6 @@ namespace UnityEngine.Networking
     {
         public string contentType { get; set; }
         public byte[] data { get; protected set; }
-        public float progress { get; internal set; }
 
         public virtual void Dispose() { }
     }

@@ -14,6 +14,5 @@ namespace UnityEngine
         public int particleCount { get { return isPlaying ? 1 : 0; } }
 
         public void Play() { stopTime = Time.time + duration; }
-        public void Stop() { stopTime = float.NegativeInfinity; }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         }
 
         public int depth { get; set; }
-        public bool IsCreated() { return created; }
         public bool Create() { created = true; return true; }
         public void Release() { created = false; }
 

@@ -17,8 +17,6 @@ namespace UnityEngine
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
 
-        public Material sharedMaterial { get { return shared; } set { shared = value; } }
-
         public Material material
         {
             get

@@ -24,29 +24,16 @@ namespace UnityEngine
         public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Application.Emit(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty, LogType.Exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogAssertion(object message) { Write(LogType.Assert, message); }
 
-        public static void Assert(bool condition) { if (!condition) { Write(LogType.Assert, "Assertion failed"); } }
-        public static void Assert(bool condition, object message) { if (!condition) { Write(LogType.Assert, message); } }
-
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
 
         private static void Write(LogType type, object message) { Application.Emit(message == null ? "Null" : message.ToString(), string.Empty, type); }
     }
@@ -59,10 +46,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 
@@ -94,11 +78,7 @@ namespace UnityEngine
 
     public partial struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static partial class Input
@@ -110,26 +90,16 @@ namespace UnityEngine
         private static readonly List<Touch> touchList = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static string inputString { get; set; } = string.Empty;
-        public static Vector2 mouseScrollDelta { get; set; }
-
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
 
         public static int touchCount { get { return touchList.Count; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
 
         /// <summary>Host call: the key goes down for the next frame and is released the frame after.</summary>
         public static void PressKey(KeyCode key) { SetKey(key, true); releaseNext.Add(key); }
@@ -201,22 +171,12 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return SettingPath("UNITY_PERSISTENT_DATA_PATH", "persistent"); } }
         public static string streamingAssetsPath { get { return SettingPath("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return SettingPath("UNITY_TEMPORARY_CACHE_PATH", "cache"); } }
-        public static string dataPath { get { return SettingPath("UNITY_DATA_PATH", "Data"); } }
         /// <summary>The platform the game runs on; a host call may set a phone platform to take its branches.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isFocused { get { return true; } }
         public static string identifier { get { return Environment.GetEnvironmentVariable("UNITY_APP_IDENTIFIER") ?? "com.example.game"; } }
-        public static string version { get { return "1.0"; } }
-        public static string productName { get { return "Game"; } }
-        public static string unityVersion { get { return "stand-in"; } }
-        public static string cloudProjectId { get { return Environment.GetEnvironmentVariable("UNITY_CLOUD_PROJECT_ID") ?? string.Empty; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         private static string SettingPath(string variable, string folder)
@@ -232,8 +192,6 @@ namespace UnityEngine
             QuitRequested = true;
             quitting?.Invoke();
         }
-
-        public static void Quit(int exitCode) { Quit(); }
 
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
 
@@ -255,16 +213,10 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 96f;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-        public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
     }
 
     public static partial class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
@@ -300,12 +252,9 @@ namespace UnityEngine
         internal static void Reload() { values = null; }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void SetString(string key, string value) { Set(key, value); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
 
         public static string GetString(string key, string defaultValue = "")
         {
@@ -317,12 +266,6 @@ namespace UnityEngine
         {
             JsonElement e;
             return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            JsonElement e;
-            return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
         }
 
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }

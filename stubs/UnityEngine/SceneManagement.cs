@@ -21,9 +21,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return SceneManager.Info(handle)?.name; } }
         public string path { get { return SceneManager.Info(handle)?.path; } }
-        public bool isLoaded { get { return SceneManager.Info(handle)?.loaded ?? false; } }
-        public int buildIndex { get { return -1; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
 
         public bool IsValid() { return SceneManager.Info(handle) != null; }
 
@@ -33,8 +30,6 @@ namespace UnityEngine.SceneManagement
             return EngineHost.LiveGameObjects().Where(g => ReferenceEquals(g.transform.parent, null) && g.sceneHandle == h).ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
         public override int GetHashCode() { return handle; }
     }
@@ -57,8 +52,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount { get { return scenes.Count(s => s.Key != DontDestroyHandle); } }
 
         internal static SceneInfo Info(int handle)
         {
@@ -103,19 +96,11 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static Scene GetSceneAt(int index) { return SceneFromHandle(scenes.Keys.Where(k => k != DontDestroyHandle).ElementAt(index)); }
-
         public static Scene GetSceneByName(string name)
         {
             KeyValuePair<int, SceneInfo> s = scenes.FirstOrDefault(p => p.Key != DontDestroyHandle && (p.Value.name == name || p.Value.path == name));
             return SceneFromHandle(s.Value == null ? 0 : s.Key);
         }
-
-        public static Scene GetSceneByPath(string path) { return GetSceneByName(path); }
-
-        public static Scene CreateScene(string sceneName, CreateSceneParameters parameters = default(CreateSceneParameters)) { return CreateScene(sceneName); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Activate(sceneName, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {

@@ -25,19 +25,10 @@ namespace UnityEngine.UI
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual Texture mainTexture { get { return null; } }
-        public virtual Material material { get; set; }
-
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
     }
 
     public abstract partial class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public partial class Image : MaskableGraphic
@@ -49,11 +40,7 @@ namespace UnityEngine.UI
         private Sprite m_Sprite;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
         public override Texture mainTexture { get { return m_Sprite == null ? null : m_Sprite.texture; } }
     }
 
@@ -63,7 +50,6 @@ namespace UnityEngine.UI
         private Texture m_Texture;
 
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public override Texture mainTexture { get { return m_Texture; } }
     }
 
@@ -73,10 +59,6 @@ namespace UnityEngine.UI
         private string m_Text = string.Empty;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
-        public int fontSize { get; set; } = 14;
-        public bool supportRichText { get; set; } = true;
-        public TextAnchor alignment { get; set; }
-        public Font font { get; set; }
     }
 
     public partial class Selectable : UIBehaviour
@@ -90,7 +72,6 @@ namespace UnityEngine.UI
         private static Selectable lastSelected;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
