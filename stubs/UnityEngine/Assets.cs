@@ -17,7 +17,6 @@ namespace UnityEngine
     }
 
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public partial class Texture2D : Texture
@@ -62,7 +61,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
@@ -93,7 +91,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path, Type systemTypeInstance)
         {

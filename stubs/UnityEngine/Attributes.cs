@@ -33,11 +33,6 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    public sealed partial class SpaceAttribute : PropertyAttribute
-    {
-        public readonly float height;
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed partial class RequireComponent : Attribute
     {

@@ -2,8 +2,6 @@
 // screen-space-camera canvas is seen through). Nothing is drawn. Not Unity's code.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public sealed partial class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }

@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         public EventSystem currentInputModule { get; private set; }
-        public bool used { get; private set; }
     }
 
     public partial class PointerEventData : BaseEventData

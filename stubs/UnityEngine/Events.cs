@@ -104,28 +104,4 @@ namespace UnityEngine.Events
             listeners?.Invoke();
         }
     }
-
-    [Serializable]
-    public partial class UnityEvent<T0> : UnityEventBase
-    {
-        private UnityAction<T0> listeners;
-
-        public override void RemoveAllListeners() { listeners = null; }
-    }
-
-    [Serializable]
-    public partial class UnityEvent<T0, T1> : UnityEventBase
-    {
-        private UnityAction<T0, T1> listeners;
-
-        public override void RemoveAllListeners() { listeners = null; }
-    }
-
-    [Serializable]
-    public partial class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        private UnityAction<T0, T1, T2> listeners;
-
-        public override void RemoveAllListeners() { listeners = null; }
-    }
 }

@@ -100,17 +100,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.isDestroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.isDestroyed && (c.GetType().Name == type || c.GetType().FullName == type));
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() { return components.Where(c => !c.isDestroyed && c is T).Cast<T>().ToArray(); }
 
         public Component[] GetComponents(Type type) { return components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray(); }
@@ -119,19 +108,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return EngineHost.Descendants(this, includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return EngineHost.Descendants(this, includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
         }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
 
@@ -158,11 +140,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in EngineHost.Descendants(this, false).ToArray()) { g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver); }
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -173,11 +150,6 @@ namespace UnityEngine
                 return parts.Length == 1 ? root : t?.gameObject;
             }
             return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return EngineHost.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
         }
 
         internal GameObject CloneHierarchy(Dictionary<Object, Object> map)

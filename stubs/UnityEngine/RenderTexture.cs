@@ -12,9 +12,7 @@ namespace UnityEngine
         }
 
         public int depth { get; set; }
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
-
-        private bool created;
+        public bool Create() { return true; }
+        public void Release() { }
     }
 }

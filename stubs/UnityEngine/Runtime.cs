@@ -67,15 +67,6 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase
-    {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
-    }
-
     public partial struct Touch
     {
         public Vector2 position { get; set; }
@@ -202,31 +193,10 @@ namespace UnityEngine
         }
     }
 
-    public enum SystemLanguage
-    {
-        English = 10,
-        Korean = 23,
-        Unknown = 42
-    }
-
     public static partial class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-    }
-
-    public static partial class SleepTimeout
-    {
-        public const int SystemSetting = -2;
-    }
-
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
     }
 
     public static partial class PlayerPrefs

@@ -183,8 +183,4 @@ namespace UnityEngine.SceneManagement
             }
         }
     }
-
-    public partial struct CreateSceneParameters
-    {
-    }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine.UI
     public partial class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField]
         private Sprite m_Sprite;
@@ -102,12 +101,4 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
-    }
-
-    public partial class Font : Object
-    {
-    }
 }
