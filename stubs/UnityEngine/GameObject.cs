@@ -167,10 +167,4 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
-    }
 }
