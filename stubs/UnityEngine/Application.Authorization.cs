@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum UserAuthorization
     {
-        WebCam = 1,
         Microphone = 2
     }
 

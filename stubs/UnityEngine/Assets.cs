@@ -16,8 +16,8 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public partial class Texture2D : Texture
     {

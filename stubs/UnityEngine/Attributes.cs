@@ -60,8 +60,7 @@ namespace UnityEngine
 
     public enum RuntimeInitializeLoadType
     {
-        AfterSceneLoad = 0,
-        BeforeSceneLoad = 1
+        AfterSceneLoad = 0
     }
 
     [AttributeUsage(AttributeTargets.Method)]

@@ -20,12 +20,9 @@ namespace UnityEngine.EventSystems
 
     public partial class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public InputButton button { get; set; }
         public Camera pressEventCamera { get; set; }
         public GameObject pointerPress { get; set; }
     }

@@ -4,7 +4,7 @@
 // meshes are empty placeholders. Not Unity's code.
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Sphere = 0, Cube = 3, Plane = 4, Quad = 5 }
 
     public sealed partial class GameObject
     {

@@ -93,5 +93,5 @@ namespace UnityEngine
         public int boneIndex3 { get; set; }
     }
 
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+    public enum SkinQuality { Bone4 = 4 }
 }

@@ -65,13 +65,9 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool m_Interactable = true;
 
-        [SerializeField]
-        private Graphic m_TargetGraphic;
-
         private static Selectable lastSelected;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
 

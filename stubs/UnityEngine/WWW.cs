@@ -35,7 +35,6 @@ namespace UnityEngine
         public string error { get; private set; }
         public bool isDone { get { return transfer.isDone; } }
         public float progress { get { return transfer.progress; } }
-        public byte[] bytes { get { return data; } }
         public AssetBundle assetBundle { get { return bundle; } }
         public override bool keepWaiting { get { return !isDone; } }
 
