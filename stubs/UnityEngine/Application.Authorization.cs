@@ -1,5 +1,5 @@
-// Stand-in for Unity's user authorization (the platform's permission prompt for the microphone or
-// camera): the host sets whether a permission is already granted and what the user answers when
+// Stand-in for Unity's user authorization (the platform's permission prompt for the microphone):
+// the host sets whether a permission is already granted and what the user answers when
 // asked; RequestUserAuthorization records the question and completes with that answer. Not Unity's
 // code.
 using System.Collections.Generic;

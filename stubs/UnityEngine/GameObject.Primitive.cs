@@ -1,6 +1,6 @@
 // Stand-in for Unity's GameObject.CreatePrimitive: an object with a MeshFilter, a MeshRenderer and
 // the primitive's collider (sphere and cube colliders of size 1; the quad, 1 x 1 facing -Z, and the
-// plane, 10 x 10 facing up, carry their mesh in a MeshCollider). Sphere, capsule, cylinder and cube
+// plane, 10 x 10 facing up, carry their mesh in a MeshCollider). Sphere and cube
 // meshes are empty placeholders. Not Unity's code.
 namespace UnityEngine
 {
