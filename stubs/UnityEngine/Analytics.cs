@@ -1,6 +1,6 @@
 // Stand-in for Unity Analytics (UnityEngine.Analytics): the remote analytics service is not
-// reached; every call answers Ok and is kept in the lists below, so a test can read what the game
-// sent. Not Unity's code.
+// reached; every call answers Ok, and events and transactions are kept in the lists below, so a
+// test can read what the game sent. Not Unity's code.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -49,10 +49,6 @@ namespace UnityEngine.Analytics
         /// <summary>Every transaction sent, oldest first.</summary>
         public static readonly List<SentTransaction> Transactions = new List<SentTransaction>();
 
-        /// <summary>The last user birth year and gender set (null while unset).</summary>
-        public static int? UserBirthYear { get; private set; }
-        public static Gender? UserGender { get; private set; }
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add(new SentEvent { Name = customEventName, Parameters = eventData == null ? null : new Dictionary<string, object>(eventData) });
@@ -65,17 +61,15 @@ namespace UnityEngine.Analytics
             return AnalyticsResult.Ok;
         }
 
-        public static AnalyticsResult SetUserBirthYear(int birthYear) { UserBirthYear = birthYear; return AnalyticsResult.Ok; }
+        public static AnalyticsResult SetUserBirthYear(int birthYear) { return AnalyticsResult.Ok; }
 
-        public static AnalyticsResult SetUserGender(Gender gender) { UserGender = gender; return AnalyticsResult.Ok; }
+        public static AnalyticsResult SetUserGender(Gender gender) { return AnalyticsResult.Ok; }
 
         /// <summary>Host call: forgets everything sent so far.</summary>
         public static void ClearSent()
         {
             Events.Clear();
             Transactions.Clear();
-            UserBirthYear = null;
-            UserGender = null;
         }
     }
 }

@@ -2,8 +2,7 @@
 // here. A plain device answers each call, static or instance, from a small table keyed by
 // "class.member"; a member not in the table throws AndroidJavaException, as a missing Java member
 // would. Settings.Secure.ANDROID_ID reads the setting UNITY_ANDROID_ID (null when unset); the URL
-// scheme plugin reports no launcher installed and no launcher message. Every call is kept in
-// Calls. Not Unity's code.
+// scheme plugin reports no launcher installed and no launcher message. Not Unity's code.
 using System;
 using System.Collections.Generic;
 
@@ -25,9 +24,6 @@ namespace UnityEngine
             { UrlSchemePluginClass + ".OpenLauncher", args => false },
         };
 
-        /// <summary>Every member reached, oldest first, as "class.member".</summary>
-        public static readonly List<string> Calls = new List<string>();
-
         private readonly string javaClassName;
 
         public AndroidJavaObject(string className, params object[] args) { javaClassName = className; }
@@ -44,7 +40,6 @@ namespace UnityEngine
         private T Answer<T>(string member, object[] args)
         {
             string key = javaClassName + "." + member;
-            Calls.Add(key);
             Func<object[], object> answer;
             if (!answers.TryGetValue(key, out answer)) { throw new AndroidJavaException("java.lang.NoSuchMethodError: " + key); }
             object value = answer(args ?? new object[0]);

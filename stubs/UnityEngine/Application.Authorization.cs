@@ -1,7 +1,6 @@
 // Stand-in for Unity's user authorization (the platform's permission prompt for the microphone):
 // the host sets whether a permission is already granted and what the user answers when
-// asked; RequestUserAuthorization records the question and completes with that answer. Not Unity's
-// code.
+// asked; RequestUserAuthorization completes with that answer. Not Unity's code.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,9 +15,6 @@ namespace UnityEngine
         private static readonly HashSet<UserAuthorization> granted = new HashSet<UserAuthorization>();
         private static readonly Dictionary<UserAuthorization, bool> answers = new Dictionary<UserAuthorization, bool>();
 
-        /// <summary>Every permission the game asked the user for, in order.</summary>
-        public static readonly List<UserAuthorization> AuthorizationRequests = new List<UserAuthorization>();
-
         /// <summary>Host call: whether the permission is granted now.</summary>
         public static void SetUserAuthorization(UserAuthorization mode, bool isGranted)
         {
@@ -32,7 +28,6 @@ namespace UnityEngine
 
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
-            AuthorizationRequests.Add(mode);
             bool allow;
             if (!answers.TryGetValue(mode, out allow)) { allow = true; }
             SetUserAuthorization(mode, allow);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Camera rendering and coordinate conversions: a camera may target a render
-// texture, Render() counts renders (nothing is drawn), and screen/viewport/world conversions are
+// texture, Render() draws nothing, and screen/viewport/world conversions are
 // computed for real from the camera's transform, projection and the screen size. Not Unity's code.
 namespace UnityEngine
 {
@@ -7,10 +7,7 @@ namespace UnityEngine
     {
         public RenderTexture targetTexture { get; set; }
 
-        /// <summary>How many times Render was called (the host's record, since nothing is drawn).</summary>
-        public int RenderCount { get; private set; }
-
-        public void Render() { RenderCount++; }
+        public void Render() { }
 
         private float HalfHeightAt(float distance)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's CanvasRenderer: it keeps the mesh, material and texture handed to it.
+// Stand-in for Unity's CanvasRenderer: it keeps the mesh and material handed to it.
 // Nothing is drawn. Not Unity's code.
 namespace UnityEngine
 {
@@ -9,12 +9,9 @@ namespace UnityEngine
         /// <summary>Host side: the mesh last handed over with SetMesh.</summary>
         public Mesh currentMesh { get; private set; }
 
-        /// <summary>Host side: the texture last handed over with SetMaterial.</summary>
-        public Texture currentTexture { get; private set; }
-
         public void SetMesh(Mesh mesh) { currentMesh = mesh; }
 
-        public void SetMaterial(Material material, Texture texture) { canvasMaterial = material; currentTexture = texture; }
+        public void SetMaterial(Material material, Texture texture) { canvasMaterial = material; }
 
         public Material GetMaterial() { return canvasMaterial; }
     }

@@ -12,7 +12,6 @@ namespace UnityEngine.CrashLog
         {
             public string ProjectId;
             public string Version;
-            public string UserId;
         }
 
         /// <summary>Every Init call, oldest first.</summary>
@@ -20,7 +19,7 @@ namespace UnityEngine.CrashLog
 
         public static void Init(string cloudProjectId, string appVersion, string userId)
         {
-            InitCalls.Add(new InitCall { ProjectId = cloudProjectId, Version = appVersion, UserId = userId });
+            InitCalls.Add(new InitCall { ProjectId = cloudProjectId, Version = appVersion });
             Debug.Log("CrashReporting.Init: " + cloudProjectId + " " + appVersion);
         }
     }

@@ -14,8 +14,7 @@ namespace UnityEngine.EventSystems
 
     public partial class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        public EventSystem currentInputModule { get; private set; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public partial class PointerEventData : BaseEventData
@@ -24,7 +23,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public partial class EventSystem : UIBehaviour
@@ -52,7 +50,7 @@ namespace UnityEngine.EventSystems
         {
             GameObject target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == objectName);
             if (target == null) { return false; }
-            PointerEventData data = new PointerEventData(current) { pointerPress = target };
+            PointerEventData data = new PointerEventData(current);
             IPointerDownHandler[] downs = target.GetComponents<IPointerDownHandler>();
             foreach (IPointerDownHandler h in downs) { h.OnPointerDown(data); }
             foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) { h.OnPointerUp(data); }

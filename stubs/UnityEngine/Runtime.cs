@@ -152,9 +152,6 @@ namespace UnityEngine
         /// <summary>Set when the game called Quit; the host ends its loop.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Every URL the game asked the platform to open.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         public static string persistentDataPath { get { return SettingPath("UNITY_PERSISTENT_DATA_PATH", "persistent"); } }
         public static string streamingAssetsPath { get { return SettingPath("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets"); } }
         /// <summary>The platform the game runs on; a host call may set a phone platform to take its branches.</summary>
@@ -179,7 +176,7 @@ namespace UnityEngine
             quitting?.Invoke();
         }
 
-        public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
+        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
         internal static void Emit(string condition, string stackTrace, LogType type)
         {
