@@ -65,7 +65,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(current == null ? string.Empty : current.name, current == null ? 0f : current.length, stateTime);
+            return new AnimatorStateInfo(current == null ? string.Empty : current.name);
         }
 
         private void Awake()
@@ -137,15 +137,7 @@ namespace UnityEngine
     {
         private readonly string stateName;
 
-        internal AnimatorStateInfo(string stateName, float length, float time)
-        {
-            this.stateName = stateName;
-            this.length = length;
-            normalizedTime = length > 0f ? time / length : 1f;
-        }
-
-        public float length { get; }
-        public float normalizedTime { get; }
+        internal AnimatorStateInfo(string stateName) { this.stateName = stateName; }
 
         public bool IsName(string name) { return stateName == name; }
     }

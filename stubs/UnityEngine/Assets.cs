@@ -17,14 +17,12 @@ namespace UnityEngine
     }
 
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
     public partial class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
-
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         public void Apply() { }
     }
@@ -32,12 +30,10 @@ namespace UnityEngine
     public partial class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { texture = texture };
         }
     }
 

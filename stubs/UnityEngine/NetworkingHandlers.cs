@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
 {
     public partial class DownloadHandler : IDisposable
     {
-        public bool isDone { get; private set; }
         public byte[] data { get { return GetData(); } }
         public string text { get { return GetText(); } }
 
@@ -37,7 +36,6 @@ namespace UnityEngine.Networking
 
         internal void OnComplete()
         {
-            isDone = true;
             CompleteContent();
         }
     }

@@ -8,10 +8,8 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
 
-        public int depth { get; set; }
         public bool Create() { return true; }
         public void Release() { }
     }

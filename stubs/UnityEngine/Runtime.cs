@@ -80,7 +80,6 @@ namespace UnityEngine
         private static readonly List<Touch> touchList = new List<Touch>();
 
         public static Vector3 mousePosition { get; set; }
-        public static string inputString { get; set; } = string.Empty;
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -120,7 +119,6 @@ namespace UnityEngine
             releaseNext.Clear();
             touchList.Clear();
             mousePosition = Vector3.zero;
-            inputString = string.Empty;
         }
     }
 

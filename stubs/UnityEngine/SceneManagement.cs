@@ -40,7 +40,6 @@ namespace UnityEngine.SceneManagement
         {
             public string name;
             public string path;
-            public bool loaded;
         }
 
         internal const int DontDestroyHandle = -1;
@@ -68,7 +67,7 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded = null;
             activeSceneChanged = null;
             buildingHandle = null;
-            scenes[DontDestroyHandle] = new SceneInfo { name = "DontDestroyOnLoad", path = "DontDestroyOnLoad", loaded = true };
+            scenes[DontDestroyHandle] = new SceneInfo { name = "DontDestroyOnLoad", path = "DontDestroyOnLoad" };
             activeHandle = CreateScene(firstScene).handle;
         }
 
@@ -78,7 +77,7 @@ namespace UnityEngine.SceneManagement
             string path = nameOrPath.Replace('\\', '/');
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (name.EndsWith(".unity")) { name = name.Substring(0, name.Length - 6); }
-            scenes[h] = new SceneInfo { name = name, path = path, loaded = true };
+            scenes[h] = new SceneInfo { name = name, path = path };
             return SceneFromHandle(h);
         }
 

@@ -65,15 +65,12 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool m_Interactable = true;
 
-        private static Selectable lastSelected;
-
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
 
         public virtual void Select()
         {
-            lastSelected = this;
             if (EventSystem.current != null) { EventSystem.current.SetSelectedGameObject(gameObject); }
         }
     }

@@ -19,7 +19,6 @@ namespace UnityEngine
         private static readonly HttpClient httpClient = new HttpClient();
 
         private readonly Transfer transfer;
-        private byte[] data;
         private AssetBundle bundle;
 
         private WWW(string url)
@@ -42,7 +41,6 @@ namespace UnityEngine
 
         private void Finish(byte[] received, string failure)
         {
-            data = received;
             error = failure;
             if (failure == null)
             {
