@@ -92,7 +92,13 @@ namespace Example
         /// <summary>Host input: types the licence key into the popup's field and clicks its submit button.</summary>
         public static void EnterLicenceKey(string key)
         {
-            GameObject.Find("SecretCodeInput").GetComponent<InputField>().text = key;
+            GameObject input = GameObject.Find("SecretCodeInput");
+            if (input == null)
+            {
+                System.Console.WriteLine("The licence popup is on the Home page.");
+                return;
+            }
+            input.GetComponent<InputField>().text = key;
             EventSystem.Click("Button_SecretCodeSubmit");
         }
 
