@@ -106,13 +106,7 @@ namespace Example
                 lockObject.SetActive(false);
                 MenuItemBook book = books[i] = go.AddComponent<MenuItemBook>();
                 Button button = go.AddComponent<Button>();
-                Animator animator = go.AddComponent<Animator>();
-                animator.AddState("Closed");
-                animator.AddState("Opening", 0.5f);
-                animator.AddState("MenuItemBookOpen", 0f, ScriptableObject.CreateInstance<MenuItemBookOpen>());
-                animator.AddTransition("Closed", "Opening", "openBook");
-                animator.AddTransition("Opening", "MenuItemBookOpen");
-                animator.AddTransition(null, "Closed", "closeBook");
+                Animator animator = BookAnimator(go, 0.5f);
                 button.onClick.AddPersistentListener(book, "OnBookClicked");
                 button.onClick.AddPersistentListener(animator, "SetTrigger", "openBook");
                 EngineHost.SetField(book, "videoMenu", menu);
@@ -223,6 +217,19 @@ namespace Example
             prefab.transform.SetParent(prefabs.transform, false);
             foreach (System.Type type in components) { prefab.AddComponent(type); }
             return prefab;
+        }
+
+        /// <summary>A book's animator as its controller sets it up: it opens on "openBook" and reaches MenuItemBookOpen after openingSeconds.</summary>
+        public static Animator BookAnimator(GameObject book, float openingSeconds)
+        {
+            Animator animator = book.AddComponent<Animator>();
+            animator.AddState("Closed");
+            animator.AddState("Opening", openingSeconds);
+            animator.AddState("MenuItemBookOpen", 0f, ScriptableObject.CreateInstance<MenuItemBookOpen>());
+            animator.AddTransition("Closed", "Opening", "openBook");
+            animator.AddTransition("Opening", "MenuItemBookOpen");
+            animator.AddTransition(null, "Closed", "closeBook");
+            return animator;
         }
     }
 }

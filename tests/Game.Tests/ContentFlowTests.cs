@@ -73,13 +73,7 @@ namespace Game.Tests
             OpenPage(MainMenu.MenuPage.VideoChant);
             GameObject book = GameObject.Find("Book_Chant1");
             Object.DestroyImmediate(book.GetComponent<Animator>());
-            Animator animator = book.AddComponent<Animator>();
-            animator.AddState("Closed");
-            animator.AddState("Opening", 10f);
-            animator.AddState("MenuItemBookOpen", 0f, ScriptableObject.CreateInstance<MenuItemBookOpen>());
-            animator.AddTransition("Closed", "Opening", "openBook");
-            animator.AddTransition("Opening", "MenuItemBookOpen");
-            animator.AddTransition(null, "Closed", "closeBook");
+            Animator animator = ContentScenes.BookAnimator(book, 10f);
             book.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => animator.SetTrigger("openBook"));
 
             Assert.True(EventSystem.Click("Book_Chant1"));
