@@ -37,7 +37,6 @@ namespace Example
         public static void BuildMainMenu()
         {
             Spawn<EventSystem>("EventSystem");
-            Spawn<PreventDisplaySleep>("PreventDisplaySleep");
             Spawn<GamePerformance.GamePerformanceInit>("GamePerformanceInit", init => EngineHost.SetField(init, "projectID", "example-project"));
 
             PurchasingData purchasingData = ScriptableObject.CreateInstance<PurchasingData>();
@@ -55,6 +54,7 @@ namespace Example
             Spawn<MainMenu>("MainMenu", menu =>
             {
                 menu.gameObject.AddComponent<BackendAPI.BackendCallbacksInvoker>();
+                menu.gameObject.AddComponent<PreventDisplaySleep>();
                 EngineHost.SetField(menu.gameObject.AddComponent<OidMenuController>(), "mainMenu", menu);
                 AudioSource source = menu.gameObject.AddComponent<AudioSource>();
                 EngineHost.SetField(menu, "changePageAudio", source);

@@ -80,7 +80,9 @@ namespace Game.Tests
         [Fact]
         public void WriteALogAndReadTheNotice()
         {
-            Assert.False(Await<APIRequest>(d => Logs.WriteLog(session, "started", r => d(r))).HasError);
+            APIRequest log = Await<APIRequest>(d => Logs.WriteLog(session, "started", r => d(r), "caller data"));
+            Assert.False(log.HasError);
+            Assert.Equal("caller data", log.UserData);
             Assert.Equal("{\"msg\":2001,\"log\":\"started\"}", Last.BodyText);
 
             var notice = Await<APIRequest<Notices.Notice>>(d => Notices.GetNotice(r => d(r)));

@@ -34,7 +34,7 @@ namespace Game.Tests
             EngineHost.Frames(Mathf.CeilToInt(9.5f / EngineHost.FrameStep));
             Assert.Empty(listener.Received);
             EngineHost.Frames(Mathf.CeilToInt(1f / EngineHost.FrameStep));
-            Assert.Equal(new[] { "PreventSleep:1 from PreventDisplaySleep:PreventDisplaySleep" }, listener.Received);
+            Assert.Equal(new[] { "PreventSleep:1 from MainMenu:PreventDisplaySleep" }, listener.Received);
 
             Communicator.UnregisterUser(user);
             EngineHost.Frames(Mathf.CeilToInt(10f / EngineHost.FrameStep));

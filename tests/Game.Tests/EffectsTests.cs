@@ -92,14 +92,16 @@ namespace Game.Tests
         [Fact]
         public void CanvasMeshRendererHandsOverItsMeshMaterialAndTexture()
         {
-            HardCoreCanvasMeshRenderer r = Spawn<HardCoreCanvasMeshRenderer>("MeshUI");
-            CanvasRenderer cr = r.GetComponent<CanvasRenderer>();
-            Canvas canvas = r.GetComponent<Canvas>();
             Mesh mesh = new Mesh();
             Material material = new Material(Shader.Find("UI/Default"));
+            HardCoreCanvasMeshRenderer r = Spawn<HardCoreCanvasMeshRenderer>("MeshUI", c =>
+            {
+                EngineHost.SetField(c, "mesh", mesh);
+                EngineHost.SetField(c, "material", material);
+            });
+            CanvasRenderer cr = r.GetComponent<CanvasRenderer>();
+            Canvas canvas = r.GetComponent<Canvas>();
             Texture2D texture = new Texture2D(4, 4);
-            r.Mesh = mesh;
-            r.Material = material;
             r.Texture = texture;
             r.SortingLayerName = "Front";
             r.OrderInLayer = 7;

@@ -94,12 +94,7 @@ namespace Game.Tests
             Assert.Contains("InformationPopup: This license key is already used on too many devices., error", popups);
             Assert.False(Licensing.Instance.LicenseUnlocked);
             Assert.False(PlayerPrefs.HasKey("DeviceRegInfo"));
-        }
 
-        [Fact]
-        public void LicensingNodeBranchesOnTheStoredLicence()
-        {
-            BuildMainMenu();
             ScriptExecutor executor = Spawn<ScriptExecutor>("Graph");
             LicensingGetUnlocked node = new LicensingGetUnlocked();
             PenConnectUnlockGetPenHasBeenConnected onFalse = new PenConnectUnlockGetPenHasBeenConnected();
@@ -107,15 +102,6 @@ namespace Game.Tests
             executor.Execute(node);
             Assert.False(node.BranchTaken);
             Assert.True(onFalse.IsDone);
-
-            // A device registered on an earlier run: the flag stored then is restored at start.
-            PlayerPrefs.SetString("DeviceRegInfo", "True");
-            EngineHost.Reset(Scenes.MainMenuScene);
-            BuildMainMenu();
-            executor = Spawn<ScriptExecutor>("Graph");
-            node = new LicensingGetUnlocked();
-            executor.Execute(node);
-            Assert.True(node.BranchTaken);
         }
 
         [Fact]

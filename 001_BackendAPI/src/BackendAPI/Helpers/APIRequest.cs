@@ -32,11 +32,12 @@ namespace BackendAPI.Helpers
         private readonly RequestDoneDelegate doneAction;
 
         /// <summary>
-        /// Creates a request made with the session; the callers' user data is not kept.
+        /// Creates a request made with the session, keeping the caller's data.
         /// </summary>
         public APIRequest(Session session, RequestDoneDelegate doneAction, object userData)
         {
             Session = session;
+            UserData = userData;
             this.doneAction = doneAction;
         }
 
@@ -44,6 +45,11 @@ namespace BackendAPI.Helpers
         /// Gets the session the request is made with, or null.
         /// </summary>
         public Session Session { get; private set; }
+
+        /// <summary>
+        /// Gets the caller's data.
+        /// </summary>
+        public object UserData { get; private set; }
 
         /// <summary>
         /// Gets or sets the priority the caller gives; requests are sent at once, in the order made.

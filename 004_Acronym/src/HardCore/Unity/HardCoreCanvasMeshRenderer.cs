@@ -238,6 +238,11 @@ namespace HardCore.Unity
             // only through this component.
             this.Canvas.hideFlags = HideFlags.HideInInspector;
             this.CanvasRenderer.hideFlags = HideFlags.HideInInspector;
+
+            // The serialized mesh and material reach the CanvasRenderer only through the property
+            // setters, which skip an unchanged value, so they are handed over here.
+            this.CanvasRenderer.SetMesh(this.mesh);
+            this.CanvasRenderer.SetMaterial(this.material, null);
         }
     }
 }
