@@ -23,6 +23,7 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract partial class UnityEventBase
     {
+        [Serializable]
         private sealed class PersistentCall
         {
             public Object target;
@@ -32,7 +33,7 @@ namespace UnityEngine.Events
             public UnityEventCallState state = UnityEventCallState.RuntimeOnly;
         }
 
-        private readonly List<PersistentCall> persistent = new List<PersistentCall>();
+        private List<PersistentCall> persistent = new List<PersistentCall>();
 
         /// <summary>Host call: adds a listener as a scene file holds it (target, method, optional fixed argument).</summary>
         public void AddPersistentListener(Object target, string methodName)

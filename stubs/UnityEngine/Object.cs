@@ -135,6 +135,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(target);
                     if (v is Object o && map.TryGetValue(o, out Object n)) { f.SetValue(target, n); }
+                    else if (IsCopiedByValue(v)) { f.SetValue(target, CopyByValue(v, map)); }
                     else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
                     {
                         Array copy = (Array)arr.Clone();
@@ -148,11 +149,31 @@ namespace UnityEngine
                     {
                         // A serialized list belongs to its instance, as Unity copies it, with references into the copy remapped.
                         System.Collections.IList copy = (System.Collections.IList)Activator.CreateInstance(v.GetType());
-                        foreach (object e in list) { copy.Add(e is Object eo && map.TryGetValue(eo, out Object ne) ? ne : e); }
+                        foreach (object e in list) { copy.Add(e is Object eo && map.TryGetValue(eo, out Object ne) ? ne : IsCopiedByValue(e) ? CopyByValue(e, map) : e); }
                         f.SetValue(target, copy);
                     }
                 }
             }
+        }
+
+        /// <summary>A [Serializable] plain class of the program or the engine (a UnityEvent among them) is serialized by value, so each copy gets its own.</summary>
+        private static bool IsCopiedByValue(object v)
+        {
+            Type t = v?.GetType();
+            return t != null && t.IsClass && !(v is Object) && !(v is Delegate) && t.IsDefined(typeof(SerializableAttribute), false)
+                && !(t.Namespace ?? string.Empty).StartsWith("System");
+        }
+
+        /// <summary>
+        /// The copy's own object, its references into the copied hierarchy remapped; a UnityEvent keeps
+        /// its persistent listeners (targets remapped) but, as in Unity, not the runtime ones.
+        /// </summary>
+        private static object CopyByValue(object v, Dictionary<Object, Object> map)
+        {
+            object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+            RemapFields(copy, map);
+            (copy as Events.UnityEventBase)?.RemoveAllListeners();
+            return copy;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }

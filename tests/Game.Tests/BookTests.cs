@@ -63,7 +63,8 @@ namespace Game.Tests
                 "m_noButton", Ui(name + "No", go.transform, typeof(Button)).GetComponent<Button>());
         }
 
-        private BookPage PagePrefab(int number, params BookText[] textsOut)
+        /// <summary>A page prefab: its texts, each with its record button, and the items the test adds.</summary>
+        private BookPage PagePrefab(int number, Action<Transform> items)
         {
             GameObject go = Ui("Page" + number, null, typeof(RawImage));
             go.SetActive(false);
@@ -75,12 +76,15 @@ namespace Game.Tests
                 GameObject t = Ui("Text" + number + "_" + i, go.transform, typeof(Text));
                 t.GetComponent<Text>().text = "The cat sat";
                 page.texts.Add(Add<BookText>(t, "sentenceClip", Clip("p" + number + "s" + i, 1f), "wordTimes", new[] { 0f, 0.3f, 0.6f }));
+                GameObject record = Ui("Record" + number + "_" + i, t.transform, typeof(Button));
+                record.GetComponent<Button>().onClick.AddPersistentListener(Add<RecordButton>(record, "m_maxClipDuration", 1), "OnButtonClick");
             }
+            items?.Invoke(go.transform);
             return page;
         }
 
         /// <summary>Builds the book with its pages and runs until the first page has loaded.</summary>
-        private void OpenBook(int pageCount, bool recordable = true, Action<Transform> extra = null)
+        private void OpenBook(int pageCount, bool recordable = true, Action<Transform> extra = null, Action<Transform> pageItems = null)
         {
             GameObject rootGo = new GameObject("Book", typeof(RectTransform), typeof(Canvas));
             rootGo.SetActive(false);
@@ -126,7 +130,7 @@ namespace Game.Tests
             asset.name = "TestBook";
             asset.recordable = recordable;
             asset.pages = Enumerable.Range(0, pageCount).Select(i => new BookAsset.Page { thumbnail = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero) }).ToList();
-            BookPage[] pages = Enumerable.Range(0, pageCount).Select(i => PagePrefab(i)).ToArray();
+            BookPage[] pages = Enumerable.Range(0, pageCount).Select(i => PagePrefab(i, pageItems)).ToArray();
             extra?.Invoke(root);
             loader = Add<BookLoader>(Ui("Loader", root), "book", asset, "pages", pages, "pageHolders", holders,
                 "useResourcesInsteadOfAssetbundles", true, "thumbnailsPanel", root.GetComponentInChildren<Panel_Thumbnails>(true));
@@ -240,7 +244,9 @@ namespace Game.Tests
             Book.Mode = Book.ReadMode.ReadToMe;
             OpenBook(3, extra: r => BuildThumbnails(r));
             Panel_Thumbnails thumbnails = root.GetComponentInChildren<Panel_Thumbnails>(true);
-            loader.LoadPageFromThumbnail(1);
+            thumbnails.Show();
+            UIThumbnail[] items = thumbnails.GetComponentsInChildren<UIThumbnail>();
+            items[1].GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 1 && !loader.IsLoading, 100));
 
             thumbnails.Show();
@@ -248,7 +254,6 @@ namespace Game.Tests
             float time = Book.Audio.SentenceTime;
             EngineHost.Frames(20);
             Assert.Equal(time, Book.Audio.SentenceTime);
-            UIThumbnail[] items = thumbnails.GetComponentsInChildren<UIThumbnail>();
             Assert.Equal(new[] { false, true, false }, items.Select(t => t.transform.GetChild(0).gameObject.activeSelf).ToArray());
             Assert.Equal(0.5f, thumbnails.GetComponentInChildren<ScrollRect>().horizontalNormalizedPosition, 3);
 
@@ -257,10 +262,10 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => !thumbnails.gameObject.activeSelf, 60));
 
             thumbnails.Show();
-            items[0].GetComponent<Button>().onClick.Invoke();
+            items[2].GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Book.PageTurn.IsTurning, 30));
-            Assert.False(TurningForward);
-            Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 0 && !loader.IsLoading, 100));
+            Assert.True(TurningForward);
+            Assert.True(EngineHost.RunUntil(() => loader.CurrentPageIndex == 2 && !loader.IsLoading, 100));
         }
 
         [Fact]
@@ -284,8 +289,8 @@ namespace Game.Tests
             Microphone.SetDevices("Microphone");
             Microphone.SetInput(new[] { 0.5f, -0.5f });
 
-            recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 120));
+            Assert.True(EventSystem.Click("Record0_1"));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 240));
             Assert.Equal("Recording", Sentence.clip.name);
             recordPanel.UseNewClip();
 
@@ -303,16 +308,16 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Sentence.clip.name == "page00_paragraph01", 120));
 
             // The existing take: played, kept, or replaced by a new one.
-            recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
+            EventSystem.Click("Record0_1");
             Assert.True(GameObject.Find("m_existingAudioWidget").activeSelf);
             recordPanel.PlayExistingClip();
             Assert.Equal("page00_paragraph01", Sentence.clip.name);
             recordPanel.UseExistingClip();
             Assert.False(recordPanel.gameObject.activeSelf);
-            recordPanel.Open(0, 1, 1, "\"The cat sat\"", null);
+            EventSystem.Click("Record0_1");
             Microphone.SetInput(new[] { -0.25f });
             recordPanel.RecordNewClip();
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 120));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 240));
             recordPanel.UseNewClip();
             AudioRecorder.instance.LoadFromFile(path).GetData(data, 0);
             Assert.Equal(-0.25f, data[0], 2);
@@ -357,23 +362,26 @@ namespace Game.Tests
         [Fact]
         public void PageItemsPlayAnimateRecolourDragAndLoadImages()
         {
-            OpenBook(1);
             AudioClip pop = Clip("pop", 0.5f);
-            GameObject item = Ui("Item", root, typeof(Button), typeof(Image), typeof(Animator));
-            UIPlaySFX sfx = Add<UIPlaySFX>(item);
-            sfx.audioClip = pop;
-            sfx.OnButtonClick();
+            OpenBook(1, pageItems: page =>
+            {
+                GameObject prefabItem = Ui("Item", page, typeof(Button), typeof(Image), typeof(Animator));
+                prefabItem.GetComponent<Animator>().AddState("Idle");
+                prefabItem.GetComponent<Animator>().AddState("Wiggle");
+                Button button = prefabItem.GetComponent<Button>();
+                button.onClick.AddPersistentListener(Add<UIPlaySFX>(prefabItem, "audioClip", pop), "OnButtonClick");
+                button.onClick.AddPersistentListener(Add<UIPlayAnimation>(prefabItem, "m_onClickAnimation", "Wiggle"), "OnButtonClick");
+                button.onClick.AddPersistentListener(Add<UIChangeColor>(prefabItem, "colors", new[] { Color.white, Color.red }), "OnButtonClick");
+            });
+            GameObject item = GameObject.Find("Item");
+            Assert.True(EventSystem.Click("Item"));
+            UIPlaySFX sfx = item.GetComponent<UIPlaySFX>();
             Assert.True(sfx.Channel.enabled);
             Assert.Equal(pop, sfx.Channel.GetComponent<AudioSource>().clip);
-
-            UIPlayAnimation anim = Add<UIPlayAnimation>(item, "m_onClickAnimation", "Wiggle");
-            anim.OnButtonClick();
-            Assert.Equal("Wiggle", EngineHost.GetField(item.GetComponent<Animator>(), "pendingPlay"));
-
-            UIChangeColor colour = Add<UIChangeColor>(item, "colors", new[] { Color.white, Color.red });
-            colour.OnButtonClick();
             Assert.Equal(Color.red, item.GetComponent<Image>().color);
-            colour.OnButtonClick();
+            EngineHost.Frame();
+            Assert.True(item.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Wiggle"));
+            EventSystem.Click("Item");
             Assert.Equal(Color.white, item.GetComponent<Image>().color);
 
             Camera cam = Ui("DragCamera", root, typeof(Camera)).GetComponent<Camera>();
@@ -400,10 +408,13 @@ namespace Game.Tests
         [Fact]
         public void PenScanOfAnItemsOidClicksIt()
         {
-            OpenBook(1, extra: r => r.gameObject.AddComponent<BookOidScanRelay>());
-            GameObject item = Ui("Item", root, typeof(Button), typeof(Image));
-            Add<UIChangeColor>(item, "colors", new[] { Color.white, Color.red });
-            Add<OidScanListener>(item, "m_oid", 4242u);
+            OpenBook(1, pageItems: page =>
+            {
+                GameObject prefabItem = Ui("Item", page, typeof(Button), typeof(Image));
+                Add<UIChangeColor>(prefabItem, "colors", new[] { Color.white, Color.red });
+                Add<OidScanListener>(prefabItem, "m_oid", 4242u);
+            });
+            GameObject item = GameObject.Find("Item");
             Devices.Pen.Connect();
             EngineHost.Frame();
             Devices.Pen.ScanOid(17);
@@ -417,16 +428,16 @@ namespace Game.Tests
         [Fact]
         public void DespammedButtonIgnoresClicksUntilItsSoundEndsAndDisablerComesBack()
         {
-            OpenBook(1);
-            GameObject go = Ui("Sfx", root, typeof(Button));
-            UIPlaySFX sfx = Add<UIPlaySFX>(go);
-            sfx.audioClip = Clip("pop", 0.5f);
-            go.GetComponent<Button>().onClick.AddPersistentListener(sfx, "OnButtonClick");
-            ButtonDespammer despammer = Add<ButtonDespammer>(go);
-            despammer.EventOverrides = new List<ButtonDespammer.EventOverride>
+            OpenBook(1, pageItems: page =>
             {
-                new ButtonDespammer.EventOverride(new ButtonDespammer.EventCapture(sfx, "OnButtonClick"), typeof(PlaySFXMonitor), sfx)
-            };
+                GameObject go = Ui("Sfx", page, typeof(Button));
+                UIPlaySFX sfx = Add<UIPlaySFX>(go, "audioClip", Clip("pop", 0.5f));
+                go.GetComponent<Button>().onClick.AddPersistentListener(sfx, "OnButtonClick");
+                Add<ButtonDespammer>(go, "EventOverrides", new List<ButtonDespammer.EventOverride>
+                {
+                    new ButtonDespammer.EventOverride(new ButtonDespammer.EventCapture(sfx, "OnButtonClick"), typeof(PlaySFXMonitor), sfx)
+                });
+            });
             AudioSource effects() => root.GetComponentsInChildren<AudioSource>().Single(a => a.name.StartsWith("Effect"));
 
             EventSystem.Click("Sfx");

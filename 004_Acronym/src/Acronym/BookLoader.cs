@@ -75,6 +75,14 @@ namespace Acronym
             }
         }
 
+        /// <summary>
+        /// The book hands each pen scan to its page items through a relay on the loader's object.
+        /// </summary>
+        private void Awake()
+        {
+            gameObject.AddComponent<BookOidScanRelay>();
+        }
+
         private void Start()
         {
             recordModeLocked = !book.recordable;
