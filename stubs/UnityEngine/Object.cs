@@ -134,26 +134,29 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     object v = f.GetValue(target);
-                    if (v is Object o && map.TryGetValue(o, out Object n)) { f.SetValue(target, n); }
-                    else if (IsCopiedByValue(v)) { f.SetValue(target, CopyByValue(v, map)); }
+                    if (v is Object || IsCopiedByValue(v)) { f.SetValue(target, Remapped(v, map)); }
                     else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
                     {
                         Array copy = (Array)arr.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                        {
-                            if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object ne)) { copy.SetValue(ne, i); }
-                        }
+                        for (int i = 0; i < copy.Length; i++) { copy.SetValue(Remapped(copy.GetValue(i), map), i); }
                         f.SetValue(target, copy);
                     }
                     else if (v is System.Collections.IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
                     {
                         // A serialized list belongs to its instance, as Unity copies it, with references into the copy remapped.
                         System.Collections.IList copy = (System.Collections.IList)Activator.CreateInstance(v.GetType());
-                        foreach (object e in list) { copy.Add(e is Object eo && map.TryGetValue(eo, out Object ne) ? ne : IsCopiedByValue(e) ? CopyByValue(e, map) : e); }
+                        foreach (object e in list) { copy.Add(Remapped(e, map)); }
                         f.SetValue(target, copy);
                     }
                 }
             }
+        }
+
+        /// <summary>A value as the copy holds it: a reference into the copied hierarchy remapped, a plain serialized object copied, anything else as it is.</summary>
+        private static object Remapped(object v, Dictionary<Object, Object> map)
+        {
+            if (v is Object o) { return map.TryGetValue(o, out Object n) ? n : o; }
+            return IsCopiedByValue(v) ? CopyByValue(v, map) : v;
         }
 
         /// <summary>A [Serializable] plain class of the program or the engine (a UnityEvent among them) is serialized by value, so each copy gets its own.</summary>
