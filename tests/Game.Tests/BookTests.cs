@@ -282,6 +282,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DestroyedPageHolderLeavesTheScreenSizeEvent()
+        {
+            OpenBook(2);
+            BookPageController holder = Object.FindObjectsOfType<BookPageController>().First(h => h != CurrentHolder);
+            Object.Destroy(holder.gameObject);
+            EngineHost.Frame();
+            Assert.DoesNotContain(Book.UI.OnScreenSizeChanged.GetInvocationList(), d => ReferenceEquals(d.Target, holder));
+            Assert.Single(Book.UI.OnScreenSizeChanged.GetInvocationList());
+        }
+
+        [Fact]
         public void RecordedTakeIsSavedAsWavAndReadInRecordableMixed()
         {
             OpenBook(1);
@@ -292,6 +303,15 @@ namespace Game.Tests
             Assert.True(EventSystem.Click("Record0_1"));
             Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 240));
             Assert.Equal("Recording", Sentence.clip.name);
+            Assert.NotNull(GameObject.Find("m_useNewButtonGroup"));
+            Microphone.SetDevices();
+            recordPanel.RecordNewClip();
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 240));
+            Assert.Null(GameObject.Find("m_useNewButtonGroup"));
+            Assert.Null(GameObject.Find("m_playNewButtonGroup"));
+            Microphone.SetDevices("Microphone");
+            recordPanel.RecordNewClip();
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("RecordWidget") == null, 240));
             recordPanel.UseNewClip();
 
             string path = Recording.GetFullRecordingPath(0, 1);
@@ -357,6 +377,12 @@ namespace Game.Tests
             Assert.False(EventSystem.Click("AskNo"));
             Assert.Equal(new[] { false }, answers);
             Assert.False(widget.gameObject.activeSelf);
+
+            object data = null;
+            widget.Open((choice, userData) => data = userData, "page 2");
+            Assert.True(EventSystem.Click("AskYes"));
+            Assert.Equal("page 2", data);
+            Assert.Equal(new[] { false }, answers);
         }
 
         [Fact]
@@ -402,6 +428,12 @@ namespace Game.Tests
             dynamic.StartCoroutine(dynamic.RuntimeLoadBytes("page", true));
             EngineHost.Frames(3);
             Assert.Equal(1, dynamic.LoadedTexture.width);
+            Assert.Same(dynamic.LoadedTexture, dynamic.GetComponent<RawImage>().texture);
+            Texture2D first = dynamic.LoadedTexture;
+            EngineHost.SetField(dynamic, "bytesAsset", CurrentPage.bytesAsset);
+            dynamic.StartCoroutine(dynamic.LoadImage(true));
+            EngineHost.Frames(3);
+            Assert.True(first == null);
             Assert.Same(dynamic.LoadedTexture, dynamic.GetComponent<RawImage>().texture);
         }
 

@@ -205,6 +205,14 @@ namespace Game.Tests
             Assert.True(failed.Fired);
 
             load = new InteractiveContentManagerCallLoadInteractiveContent();
+            failed.Fired = false;
+            load.Connect("onFailed", failed);
+            done = false;
+            executor.Execute(load, () => done = true);
+            Assert.True(EngineHost.RunUntil(() => done, 5));
+            Assert.True(failed.Fired);
+
+            load = new InteractiveContentManagerCallLoadInteractiveContent();
             ProgressRecorder recorder = new ProgressRecorder { Source = load };
             failed.Fired = false;
             load.Connect("onLoadingProgressUpdate", recorder);

@@ -147,6 +147,10 @@ namespace Acronym
         /// </summary>
         private void OnDestroy()
         {
+            if (Book.UI != null)
+            {
+                Book.UI.OnScreenSizeChanged -= OnScreenSizeChangedListener;
+            }
             DestroyPage();
         }
 

@@ -43,6 +43,11 @@ namespace Acronym
             gestureRects.Add(new Rect(Screen.width - xWidth, Screen.height - yWidth, xWidth, yWidth));
         }
 
+        private void OnDestroy()
+        {
+            Application.logMessageReceived -= LogCallback;
+        }
+
         private void Update()
         {
             if (display == false)

@@ -342,7 +342,7 @@ namespace Acronym
 		}
 
 		/// <summary>
-		/// Defining OnRenderImage without blitting src to dest can leave the camera image blank.
+		/// Blits src to dest first, since an OnRenderImage that does not would leave the camera image blank.
 		/// </summary>
 		private void OnRenderImage(RenderTexture src, RenderTexture dest)
 		{
@@ -350,6 +350,7 @@ namespace Acronym
 			// Most commonly used to apply filters/effects to the camera (i.e. Glow, Fog of War, etc.). Could be used for advanced debugging tools which require the image.
 			// For UI, it should be noted that the camera only generates the UI's visual representation and not an object/image in itself.
 			// To associate the UI object to the camera used to view it, change the Canvas' Render Mode to Screen Space - Camera and provide the appropriate camera, or use SortingLayers/SortingOrder (combined with RenderModes) if the camera should be determined by something else.
+			Graphics.Blit(src, dest);
 			Entry trigger = FindTrigger(EventTriggerType.OnRenderImage);
 			if (trigger != null)
 			{

@@ -314,6 +314,11 @@ namespace Acronym
 					m_dontUseButton.transform.parent.SetActive(false);
 				}
 			}
+			else
+			{
+				m_playNewButton.transform.parent.SetActive(false);
+				m_useNewButton.transform.parent.SetActive(false);
+			}
 		}
 
 		private void OnRecordAudioPermissionRequestedAndroid(bool result)

@@ -66,9 +66,7 @@ namespace Acronym
 		{
 			get
 			{
-				// Unlike the other getters, this uses ??, which bypasses Unity's overloaded null
-				// check, so a destroyed panel reference is not looked up again.
-				interstitialLoadPanel = interstitialLoadPanel ?? GetComponentInChildren<Panel_InterstitialLoad>(true);
+				interstitialLoadPanel = interstitialLoadPanel != null ? interstitialLoadPanel : GetComponentInChildren<Panel_InterstitialLoad>(true);
 				return interstitialLoadPanel;
 			}
 		}

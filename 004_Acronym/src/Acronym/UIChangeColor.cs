@@ -43,7 +43,7 @@ namespace Acronym
         /// </summary>
         void Reset()
         {
-            if (colors == null)
+            if (colors == null || colors.Length == 0)
             {
                 colors = new Color[1];
                 colors[0] = Color.white;

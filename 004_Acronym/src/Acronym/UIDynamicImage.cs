@@ -122,11 +122,14 @@ namespace Acronym
         }
 
         /// <summary>
-        /// Loads the serialized bytes asset; the asset bundle branch always reads from the
-        /// "bookResources" bundle.
+        /// Loads the serialized bytes asset, dropping any texture from an earlier load first; the
+        /// asset bundle branch always reads from the "bookResources" bundle.
         /// </summary>
         public IEnumerator LoadImage(bool useResourcesInsteadOfAssetbundles)
         {
+            GameObject.Destroy(loadedTexture);
+            loadedTexture = null;
+
             if (useResourcesInsteadOfAssetbundles)
             {
                 ResourceRequest request = bytesAsset.LoadAsync();

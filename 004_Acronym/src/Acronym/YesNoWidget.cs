@@ -28,18 +28,19 @@ namespace Acronym
         }
 
         /// <summary>
-        /// The plain callback is never cleared, so once set it takes priority over any later Open
-        /// with user data.
+        /// Each Open drops the other kind of callback, so only the latest Open's callback fires.
         /// </summary>
         public void Open(UnityAction<bool> onSelection)
         {
             m_onSelection = onSelection;
+            m_onSelectionWithData = null;
             SetActive(true);
         }
 
         public void Open(UnityAction<bool, object> onSelection, object userData)
         {
             m_onSelectionWithData = onSelection;
+            m_onSelection = null;
             m_userData = userData;
             SetActive(true);
         }
@@ -55,8 +56,7 @@ namespace Acronym
         }
 
         /// <summary>
-        /// Only one callback fires, the plain one first, and the dialog closes even when no
-        /// callback is set.
+        /// Only one callback fires, and the dialog closes even when no callback is set.
         /// </summary>
         private void OnSelection(bool choice)
         {

@@ -102,9 +102,12 @@ namespace CalmScript{
         {
             contentManager = interactiveContentManager.GetValue();;
             string contentNameValue = contentName.GetValue();
-            // With no manager, Update would dereference a null contentManager on its next call.
             if(contentManager != null){
                 contentManager.LoadInteractiveContent(contentNameValue);
+            } else {
+                // With no manager nothing can load, so the node fails at once.
+                isExecutingFailed = true;
+                onFailed.Trigger(this.CurrentExecutor);
             }
         }
 

@@ -216,7 +216,10 @@ namespace PageCurl
             }
 
             this.EnablePageRaycasting();
-            this.ControlledBook.Conductor = null;
+            if (this.ControlledBook.Conductor == this)
+            {
+                this.ControlledBook.Conductor = null;
+            }
             this.isTeasing = false;
         }
 

@@ -49,7 +49,7 @@ namespace HardCore.Unity
 
         public override string ToString()
         {
-            return string.Format("{0} ({1}@{2:0.00}",
+            return string.Format("{0} ({1}@{2:0.00})",
                 this.GetType().Name,
                 this.Clip != null ? this.Clip.name : "Null",
                 this.Volume);
