@@ -130,6 +130,11 @@ namespace Toys
 			successfulDownload = false;
 			downloadError = null;
 
+			if (updateCheckRequest != null)
+			{
+				updateCheckRequest.Dispose ();
+			}
+
 			updateCheckRequest = new UnityWebRequest (indexUrl, UnityWebRequest.kHttpVerbGET);
 			updateCheckRequest.downloadHandler = new DownloadHandlerBuffer ();
 			updateCheckRequest.timeout = RequestTimeout;
@@ -241,6 +246,10 @@ namespace Toys
 					Debug.LogFormat ("The online toy database has been modified and will be downloaded.\nOur hash: {0}\nServer hash: {1}", cacheHash, serverHash);
 
 					isDownloading = true;
+					if (downloadRequest != null)
+					{
+						downloadRequest.Dispose ();
+					}
 					downloadRequest = new UnityWebRequest (indexObj.url, UnityWebRequest.kHttpVerbGET);
 					downloadRequest.downloadHandler = new DownloadHandlerBuffer ();
 					downloadRequest.timeout = RequestTimeout;
@@ -262,7 +271,7 @@ namespace Toys
 
 			try
 			{
-				MD5 md5Instance = MD5.Create ();
+				using (MD5 md5Instance = MD5.Create ())
 				using (FileStream readStream = File.OpenRead (cachePath))
 				{
 					byte[] hash = md5Instance.ComputeHash (readStream);
@@ -312,15 +321,18 @@ namespace Toys
 						// One collection per distinct toy type; order by type decides which type
 						// wins if a code appears under two types.
 						var toyTypes = db.QueryMultiple<int> ("SELECT DISTINCT `toy_type` FROM `toy` ORDER BY `toy_type`;");
-						collections = new CodeCollection[toyTypes.Length];
+						CodeCollection[] loaded = new CodeCollection[toyTypes.Length];
 
 						for (int i = 0; i < toyTypes.Length; i++)
 						{
 							ToyType toyType = (ToyType)toyTypes [i];
 							string[] encodedToyCodes = db.QueryMultiple<string>(string.Format("SELECT `code` FROM `toy` WHERE `toy_type` = {0};", (int)toyType));
 							uint[] codes = ConvertToyCodes (encodedToyCodes);
-							collections [i] = new CodeCollection (toyType, codes);
+							loaded [i] = new CodeCollection (toyType, codes);
 						}
+
+						// Published only when complete, so a search never sees a half-filled array.
+						collections = loaded;
 					}
 				}
 			}

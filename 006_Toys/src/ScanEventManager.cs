@@ -336,13 +336,16 @@ namespace Toys
 		}
 
 		/// <summary>
-		/// Only the first character is read, so an empty productCode throws here. '9' and '7' are
+		/// Only the first character is read; an empty productCode gives UNDEFINED. '9' and '7' are
 		/// treated as 'O' and 'I'. Example: "9..." gives LETTER_O when that enum name exists, else
 		/// UNDEFINED.
 		/// </summary>
 		private static ToyType LegacyCodeToType(string productCode)
 		{
 			ToyType type = ToyType.UNDEFINED;
+
+			if (productCode.Length == 0)
+				return type;
 
 			// Look for an action.
 			if (productCode[0] == '8')
