@@ -535,9 +535,9 @@ namespace LibraryContent {
 			// Remove the latest version of asset file.
 			ContentCacheIndex.IndexedFileInformation indexedFile = index.GetFile(fileID, version);
 
-			// Remove the file.
+			// Remove the file, unless another version with identical bytes shares its path.
 			try {
-				File.Delete(Path.Combine(CacheStoragePath, indexedFile.CachePath));
+				if (!this.index.GetAllFiles().Exists(f => f != indexedFile && f.CachePath == indexedFile.CachePath)) { File.Delete(Path.Combine(CacheStoragePath, indexedFile.CachePath)); }
 			} catch (Exception e) {
 				Debug.LogErrorFormat("Cache: Error evicting asset file {0}.", fileID);
 				Debug.LogException(e);

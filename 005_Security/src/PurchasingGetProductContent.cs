@@ -15,8 +15,7 @@ public class PurchasingGetProductContent : ScriptAction
     private OutputPort<string> outputDisclaimer = new OutputPort<string>();
 
     /// <summary>
-    /// When the id has no data entry, both outputs keep their previous values rather than being
-    /// cleared.
+    /// When the id has no data entry, both outputs are cleared to null.
     /// </summary>
     protected override void OnExecuted()
     {
@@ -31,6 +30,11 @@ public class PurchasingGetProductContent : ScriptAction
         {
             outputProductContent.Value = product.productContent;
             outputDisclaimer.Value = product.disclaimer;
+        }
+        else
+        {
+            outputProductContent.Value = null;
+            outputDisclaimer.Value = null;
         }
 
         SetAsDone();

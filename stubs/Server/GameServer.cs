@@ -26,7 +26,7 @@ namespace Server
             Http.Map("GET", "kakao/push/deregister", r => Ack(1406));
             Http.Map("POST", "kakao/push/deregister", r => Ack(1410));
             Http.Map("POST", "log/write", r => Ack(2002));
-            Http.Map("GET", "notice/message", r => Ack(2501, "\"message\":\"No notice.\""));
+            Http.Map("GET", "notice/message", r => Ack(2502, "\"message\":\"No notice.\""));
             Http.Map("POST", "payment/start", r => Ack(2302, "\"paymentId\":" + nextPaymentId++));
             Http.Map("POST", "payment/finish", r => Error(403));
             Http.Map("GET", "payment/list", r => Ack(2306, "\"subscriptionType\":0,\"subscriptionPeriodType\":0,\"courseMid\":0,\"purchasedCourses\":{}"));

@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.False(Await<APIRequest>(d => KakaoPush.KakaoPushRegister(session, r => d(r))).HasError);
             Assert.Equal("GET /kakao/push/register msg=1403", Last.Method + " " + Last.Path + " " + Last.Query);
             Assert.False(Await<APIRequest>(d => KakaoPush.KakaoPushDeregister(session, "device-1", "fcm", r => d(r))).HasError);
-            Assert.Equal("msg=1405", Last.Query);
+            Assert.Equal("msg=1405&deviceId=device-1&pushType=fcm", Last.Query);
 
             var register = Await<APIRequest<KakaoPush.KakaoPushRegisterResult>>(d => KakaoPush.KakaoPushRegisterAndKakaoServerUpdate(session, "device-1", "fcm", "token", r => d(r)));
             Assert.Equal(30, register.Result.PushTokenExpireDay);
@@ -87,6 +87,9 @@ namespace Game.Tests
 
             var notice = Await<APIRequest<Notices.Notice>>(d => Notices.GetNotice(r => d(r)));
             Assert.Equal("No notice.", notice.Result.Message);
+
+            // Each message kind has its own number, so an ack never reads as its request or another kind.
+            Assert.Equal(Enum.GetNames(typeof(MsgType)).Length, Enum.GetValues(typeof(MsgType)).Cast<int>().Distinct().Count());
         }
 
         [Fact]

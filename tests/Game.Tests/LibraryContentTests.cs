@@ -66,6 +66,14 @@ namespace Game.Tests
             next.Purge();
             Assert.False(next.AssetIsAvailable(second));
             Assert.Equal(new[] { "index.dat" }, Directory.GetFiles(CacheFolder, "*", SearchOption.AllDirectories).Select(Path.GetFileName));
+
+            // Two versions with identical bytes share one stored file: evicting one keeps it for the other.
+            var storage = new ContentCacheStorage("Cache/Content");
+            storage.Initialize();
+            storage.Commit(data, 3, 1);
+            storage.Commit(data, 3, 2);
+            storage.Evict(3, 1);
+            Assert.Equal(data, File.ReadAllBytes(storage.GetFile(3, 2)));
         }
 
         [Fact]

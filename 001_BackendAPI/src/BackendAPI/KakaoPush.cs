@@ -113,6 +113,8 @@ namespace BackendAPI
 
             var parameters = new QueryData();
             parameters.Add("msg", MsgType.KAKAO_PUSH_DEREGISTER_REQ);
+            parameters.Add("deviceId", deviceID);
+            parameters.Add("pushType", pushType);
 
             result.MakeGetRequest<Utils.JsonObject>(APIEndpoint, "kakao/push/deregister", parameters, null);
 
