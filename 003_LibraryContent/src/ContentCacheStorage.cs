@@ -537,7 +537,9 @@ namespace LibraryContent {
 
 			// Remove the file, unless another version with identical bytes shares its path.
 			try {
-				if (!this.index.GetAllFiles().Exists(f => f != indexedFile && f.CachePath == indexedFile.CachePath)) { File.Delete(Path.Combine(CacheStoragePath, indexedFile.CachePath)); }
+				if (!this.index.GetAllFiles().Exists(f => f != indexedFile && f.CachePath == indexedFile.CachePath)) {
+					File.Delete(Path.Combine(CacheStoragePath, indexedFile.CachePath));
+				}
 			} catch (Exception e) {
 				Debug.LogErrorFormat("Cache: Error evicting asset file {0}.", fileID);
 				Debug.LogException(e);
