@@ -53,7 +53,8 @@ public class DownloadProgressBar : MonoBehaviour
         // lerp up or down to the percentage target
         if (displayedPercentage != currentPercentage)
         {
-            displayedPercentage = Mathf.Lerp(displayedPercentage, currentPercentage, 0.2f);
+            // MoveTowards takes the last tiny step, where the lerp alone stalls a rounding step short of the target
+            displayedPercentage = Mathf.MoveTowards(Mathf.Lerp(displayedPercentage, currentPercentage, 0.2f), currentPercentage, 0.0001f);
         }
 
         ProgressBar.rectTransform.localScale = new Vector3(displayedPercentage, 1, 1);

@@ -153,13 +153,13 @@ public class DownloadQueue
 
             // try to download asset. this will catch already downloaded assets from cache.
             currentDownload = WWW.LoadFromCacheOrDownload(item, downloadVersion);
-            onDownloadStarted(currentDownload);
+            onDownloadStarted?.Invoke(currentDownload);
         }
 
         // handle download error: the rest of the queue is dropped, as the content can't play without this file
         if (currentDownload != null && !string.IsNullOrEmpty(currentDownload.error))
         {
-            onDownloadError(currentDownload);
+            onDownloadError?.Invoke(currentDownload);
 
             Clear();
         }
@@ -167,7 +167,7 @@ public class DownloadQueue
         // handle download completion.
         if (currentDownload != null && currentDownload.isDone)
         {
-            onDownloadCompleted(currentDownload);
+            onDownloadCompleted?.Invoke(currentDownload);
 
             currentDownload.Dispose();
             currentDownload = null;
@@ -175,7 +175,7 @@ public class DownloadQueue
             // fire completion event on final item 
             if (downloadQueue.Count == 0)
             {
-                onAllDownloadsCompleted();
+                onAllDownloadsCompleted?.Invoke();
             }
         }
     }

@@ -190,6 +190,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DownloadQueueRunsWithoutHandlersAndDropsAFailedDownload()
+        {
+            System.IO.Directory.CreateDirectory(TempRoot);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(TempRoot, "bundle"), "{}");
+            DownloadQueue queue = new DownloadQueue();
+            foreach (string file in new[] { "bundle", "missing" })
+            {
+                queue.PopulateQueue("file://" + System.IO.Path.Combine(TempRoot, file));
+                Assert.True(EngineHost.RunUntil(() => { queue.ProcessDownloads(); return !queue.IsBusy; }, 10));
+            }
+        }
+
+        [Fact]
         public void RippleNodePlacesGrowsFadesAndReleasesPoolRipples()
         {
             Spawn<Camera>("Main Camera", c => c.tag = "MainCamera");
