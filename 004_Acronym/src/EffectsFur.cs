@@ -145,6 +145,10 @@ public class EffectsFur : MonoBehaviour
 
     private void ClothingUpdate()
     {
+        if (clothChild)
+        {
+            Destroy(clothChildSkinnedMesh.sharedMesh); // the clothes mesh made below for the old child
+        }
         Destroy(clothChild);
         bool clothingHasElementsOnCharacter = false;
         bankMesh = new CombineInstance[clothingReference.Length];
@@ -244,6 +248,14 @@ public class EffectsFur : MonoBehaviour
                                 string bone1 = bank.bones[mBoneWeights[j].boneIndex1].name;
                                 string bone2 = bank.bones[mBoneWeights[j].boneIndex2].name;
                                 string bone3 = bank.bones[mBoneWeights[j].boneIndex3].name;
+                                foreach (string bone in new[] { bone0, bone1, bone2, bone3 })
+                                {
+                                    if (!boneIndexing.ContainsKey(bone))
+                                    {
+                                        b += bone + " is not a bone of " + name + ", its weights go to the first bone\n";
+                                        boneIndexing.Add(bone, 0);
+                                    }
+                                }
                                 mBoneWeights[j].boneIndex0 = boneIndexing[bone0];
                                 mBoneWeights[j].boneIndex1 = boneIndexing[bone1];
                                 mBoneWeights[j].boneIndex2 = boneIndexing[bone2];
@@ -257,11 +269,14 @@ public class EffectsFur : MonoBehaviour
                             }
 
                             EffectsCloth ef = clothingReference[i].GetComponent<EffectsCloth>();
-                            Vector2 deltaUV = new Vector2(ef.atlasX - 1, clothingAtlasSide - ef.atlasY);
-                            float inverseAtlasSide = 1f / clothingAtlasSide;
-                            for (int j = 0; j < mUv.Length; j++) // conform all uvs to the atlas 
+                            if (ef != null) // without it (warned above) the piece keeps its own uvs
                             {
-                                mUv[j] = (mUv[j] + deltaUV) * inverseAtlasSide;
+                                Vector2 deltaUV = new Vector2(ef.atlasX - 1, clothingAtlasSide - ef.atlasY);
+                                float inverseAtlasSide = 1f / clothingAtlasSide;
+                                for (int j = 0; j < mUv.Length; j++) // conform all uvs to the atlas 
+                                {
+                                    mUv[j] = (mUv[j] + deltaUV) * inverseAtlasSide;
+                                }
                             }
 
                             Mesh me = new Mesh();
@@ -296,6 +311,10 @@ public class EffectsFur : MonoBehaviour
                 clothChildSkinnedMesh.sharedMesh = new Mesh();
                 clothChildSkinnedMesh.sharedMesh.name = "clothes";
                 clothChildSkinnedMesh.sharedMesh.CombineMeshes(inst);
+                for (int i = 0; i < bankedMeshCounter; i++)
+                {
+                    Destroy(inst[i].mesh);
+                }
                 if (clothChildSkinnedMesh.sharedMesh.vertexCount > 65536)
                 {
                     Debug.Log("<UInt16>::max() --> To many vertices in [" + clothChild.name + "], use less clothes");
@@ -416,9 +435,14 @@ public class EffectsFur : MonoBehaviour
                 combine[shell].mesh = mesh;
                 combine[shell].transform = Matrix4x4.identity;
             }
+            Destroy(furMesh); // the old fur child's mesh
             furMesh = new Mesh();
             furMesh.name = furName;
             furMesh.CombineMeshes(combine);
+            for (int shell = 0; shell < shellsAmount; shell++)
+            {
+                Destroy(combine[shell].mesh);
+            }
             furMesh.bindposes = bindposes;
             BoneWeight[] boneWeights = furMesh.boneWeights;
 
@@ -441,6 +465,10 @@ public class EffectsFur : MonoBehaviour
             {
                 Debug.Log("<UInt16>::max() --> To many vertices in [" + furName + "], lower shell amount.");
             }
+        }
+        if (shellsAmount == 0)
+        {
+            return; // no shells, no fur mesh to trim
         }
 
         Color[] colors = furMesh.colors;

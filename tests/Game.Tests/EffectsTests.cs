@@ -190,6 +190,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FurTakesNoShellsAndClothingWithoutClothTileOrKnownBones()
+        {
+            Transform character = new GameObject("Character").transform;
+            GameObject hat = new GameObject("Hat");
+            SkinnedMeshRenderer piece = new GameObject("HatMesh").AddComponent<SkinnedMeshRenderer>();
+            piece.transform.parent = hat.transform;
+            piece.bones = new[] { new GameObject("Tail").transform };
+            piece.sharedMesh = new Mesh { vertices = new Vector3[3], triangles = new[] { 0, 1, 2 }, uv = new[] { Vector2.zero, Vector2.right, Vector2.up }, boneWeights = new BoneWeight[3] };
+            Spawn<EffectsFur>("Body", f =>
+            {
+                SkinnedMeshRenderer smr = f.gameObject.AddComponent<SkinnedMeshRenderer>();
+                smr.sharedMesh = Body();
+                smr.bones = new[] { new GameObject("Hip").transform, new GameObject("Spine").transform };
+                f.shellsAmount = 0;
+                f.shellsMaterial = new Material(Shader.Find("Fur"));
+                f.clothingReference = new[] { hat };
+            }, character);
+            EngineHost.Frame();
+
+            Mesh clothes = character.Find("__Body_clothing").GetComponent<SkinnedMeshRenderer>().sharedMesh;
+            Assert.Equal(Vector2.right, clothes.uv[1]);
+            Assert.All(clothes.boneWeights, w => Assert.Equal(0, w.boneIndex0));
+            Assert.Contains(Log, l => l.StartsWith("Warning: BoneIndexing issue(s):\nTail is not a bone of Body"));
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void DownloadQueueRunsWithoutHandlersAndDropsAFailedDownload()
         {
             System.IO.Directory.CreateDirectory(TempRoot);
