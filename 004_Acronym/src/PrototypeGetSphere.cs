@@ -103,7 +103,7 @@ public class PrototypeGetSphere : MonoBehaviour{
 
 		sphereRadius = Mathf.Max(sphereScale.x, sphereScale.y) * 0.5f;
 		
-		spherePosition = new Vector3(corner[0].x + sphereScale.x * 0.5f, corner[3].y + sphereScale.y * 0.5f, depthOffset);
+		spherePosition = new Vector3((corner[0].x + corner[1].x) * 0.5f, (corner[3].y + corner[0].y) * 0.5f, depthOffset);
 		
 		sphereScale = sphereScale * 1f;
 	}

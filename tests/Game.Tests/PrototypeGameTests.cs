@@ -98,6 +98,20 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(new Vector3(0, 0, -5), (Vector3)node.GetOutput("Position")) < 1e-4f);
             Assert.True(Vector3.Distance(new Vector3(4, 2, 2), (Vector3)node.GetOutput("Scale")) < 1e-4f);
             Assert.Equal(2f, (float)node.GetOutput("Max Radius"), 4);
+
+            // Uniform: the same stroke gives a mean-sized sphere on the same centre.
+            PrototypeGetSphere.me.isUniform = true;
+            node = Run(new PrototypeGetSphereNode());
+            Input.SetKey(KeyCode.Mouse0, true);
+            foreach (Vector3 p in new[] { new Vector3(-2, -1, 0), new Vector3(2, 1, 0) })
+            {
+                Input.mousePosition = Screen(p);
+                EngineHost.Frames(3);
+            }
+            Input.SetKey(KeyCode.Mouse0, false);
+            EngineHost.Frames(2);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -5), (Vector3)node.GetOutput("Position")) < 1e-4f);
+            Assert.True(Vector3.Distance(new Vector3(3, 3, 3), (Vector3)node.GetOutput("Scale")) < 1e-4f);
         }
 
         [Fact]
