@@ -81,7 +81,7 @@ namespace BackendAPI
             // A null session makes this an unauthenticated request, which matches DisallowsAuth.
             // No account session is checked here because this call is the one that yields the
             // refresh token.
-            var result = new APIRequest<Authentication.RefreshToken>((Session)null, doneAction, userData);
+            var result = new APIRequest<Authentication.RefreshToken>(null, doneAction, userData);
             // 200 is the largest priority value used by these APIs. Push uses 80, logs and notices
             // 90, payment 70 and promo codes 60.
             result.Priority = AuthenticationPriority;
@@ -147,7 +147,7 @@ namespace BackendAPI
             }
 
             uint currentTime = TimeHelper.GetCurrentUnixTime();
-            var result = new APIRequest<Authentication.RefreshToken>((Session)null, doneAction, userData);
+            var result = new APIRequest<Authentication.RefreshToken>(null, doneAction, userData);
             result.Priority = AuthenticationPriority;
 
             // The msg type and path match the plain overload. The only difference in the body is

@@ -35,7 +35,7 @@ namespace BackendAPI
         {
             // No session is needed, matching DisallowsAuth, so the notice can be fetched before
             // sign-in.
-            var result = new APIRequest<Notice>((Session)null, doneAction, userData);
+            var result = new APIRequest<Notice>(null, doneAction, userData);
             result.Priority = NoticePriority;
 
             QueryData parameters = new QueryData();
