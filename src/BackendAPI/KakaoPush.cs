@@ -176,7 +176,7 @@ namespace BackendAPI
             };
             // The reply is deserialized straight into KakaoPushRegisterResult and the handler
             // always returns true.
-            result.MakePostRequest<KakaoPushRegisterResult>(APIEndpoint, "kakao/push/register", model, null, (req, InternalReq, response) =>
+            result.MakePostRequest<KakaoPushRegisterResult>(APIEndpoint, "kakao/push/register", model, null, (req, internalReq, response) =>
             {
                 result.SetResponse(response);
                 return true;

@@ -112,7 +112,7 @@ namespace BackendAPI
                         };
 
             // The reply is read as a plain JsonObject, and only "paymentId" is taken from it.
-            result.MakePostRequest<JsonObject>(APIEndpoint, "payment/start", body, null, (req, InternalReq, response) =>
+            result.MakePostRequest<JsonObject>(APIEndpoint, "payment/start", body, null, (req, internalReq, response) =>
             {
                 long paymentId;
                 if (response.TryGet("paymentId", out paymentId))
@@ -200,7 +200,7 @@ namespace BackendAPI
                             { "receipt", receipt }
                         };
 
-            result.MakePostRequest<PaymentResult>(APIEndpoint, "payment/finish", body, null, (req, InternalReq, response) =>
+            result.MakePostRequest<PaymentResult>(APIEndpoint, "payment/finish", body, null, (req, internalReq, response) =>
             {
                 result.SetResponse(response);
                 return true;

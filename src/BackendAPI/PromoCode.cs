@@ -84,7 +84,7 @@ namespace BackendAPI
 
             // The reply is mapped straight onto PromoCodeActivationResult, and the handler always
             // returns true.
-            result.MakePostRequest<PromoCodeActivationResult>(APIEndpoint, "promocodes/activate", body, null, (req, InternalReq, response) =>
+            result.MakePostRequest<PromoCodeActivationResult>(APIEndpoint, "promocodes/activate", body, null, (req, internalReq, response) =>
             {
                 result.SetResponse(response);
                 return true;
