@@ -8,7 +8,7 @@ public class PurchasingProductGetAvailableForPurchase : ScriptAction
 	private InputPort<Product> inputProduct = new InputPort<Product>();
 
 	[ScriptPort("availableForPurchase", "True if the product is available for purchase.")]
-	private OutputPort<bool> outputAvailableForPurcahse = new OutputPort<bool>();
+	private OutputPort<bool> outputAvailableForPurchase = new OutputPort<bool>();
 
 	/// <summary>
 	/// A null product throws. Availability reflects the store's current state, not whether the
@@ -22,7 +22,7 @@ public class PurchasingProductGetAvailableForPurchase : ScriptAction
 
 		var availableToPurchase = product.availableToPurchase;
 
-		outputAvailableForPurcahse.Value = availableToPurchase;
+		outputAvailableForPurchase.Value = availableToPurchase;
 
 		SetAsDone();
 	}
