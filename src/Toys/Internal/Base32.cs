@@ -95,7 +95,7 @@ namespace Toys.Internal
 			int range = BASE32_VALID_CHARS.IndexOf(str[0]) | (BASE32_VALID_CHARS.IndexOf(str[1]) << 5);
 
 			// Counts the bits held in range; the first two characters supply 10.
-			int bytesProcessed = 10;
+			int bitsHeld = 10;
 
 			int itemsProcessed = 2;
 
@@ -105,11 +105,11 @@ namespace Toys.Internal
 
 				range >>= 8;
 
-				bytesProcessed -= 8;
+				bitsHeld -= 8;
 
-				for (; bytesProcessed < 8 && itemsProcessed < str.Length; bytesProcessed += 5)
+				for (; bitsHeld < 8 && itemsProcessed < str.Length; bitsHeld += 5)
 				{
-					range = (range) | (BASE32_VALID_CHARS.IndexOf(str[itemsProcessed++]) << bytesProcessed);
+					range = (range) | (BASE32_VALID_CHARS.IndexOf(str[itemsProcessed++]) << bitsHeld);
 				}
 			}
 
