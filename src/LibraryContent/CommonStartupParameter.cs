@@ -93,17 +93,17 @@ namespace LibraryContent
 			// gives null.
 			if (rawValue is string[])
 			{
-				string[] t = (string[])rawValue;
-				value = new int[t.Length];
-				for (int i = 0; i < t.Length; ++i)
-					int.TryParse(t[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out value[i]);
+				string[] texts = (string[])rawValue;
+				value = new int[texts.Length];
+				for (int i = 0; i < texts.Length; ++i)
+					int.TryParse(texts[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out value[i]);
 			}
 			else if (rawValue is Array)
 			{
-				Array t = (Array)rawValue;
-				value = new int[t.Length];
-				for (int i = 0; i < t.Length; ++i)
-					value[i] = ((IConvertible)t.GetValue(i)).ToInt32(CultureInfo.InvariantCulture);
+				Array array = (Array)rawValue;
+				value = new int[array.Length];
+				for (int i = 0; i < array.Length; ++i)
+					value[i] = ((IConvertible)array.GetValue(i)).ToInt32(CultureInfo.InvariantCulture);
 			}
 
 			return value;

@@ -409,9 +409,7 @@ namespace LibraryContent {
 				bool alreadyExistsOnDisk = this.index.Contains(fileID, fileCrc);
 
 				long fileSize = (new FileInfo(originalFilePath)).Length;
-				string indexedFilePath = string.Empty;
-
-				indexedFilePath = CreateRelativeIndexedFilePath(fileID, fileCrc);
+				string indexedFilePath = CreateRelativeIndexedFilePath(fileID, fileCrc);
 
 				// Only copy the file to disk if it is possible to ensure enough
 				// free disk space. Otherwise "the cache" is kinda broken.
