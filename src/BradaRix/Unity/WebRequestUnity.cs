@@ -397,9 +397,8 @@ namespace BradaRix.Unity
 			if( unityWebRequest.isNetworkError )
 			{
 				var error = unityWebRequest.error;
-				var webExceptionStatus = GetExceptionStatus( error );
 
-				SetException( new WebException( url, webExceptionStatus, error ) );
+				SetException( new WebException( url, GetExceptionStatus( error ), error ) );
 			}
 
 			// NOTE: By always setting the status code, even errors result in a proper HTTP response being returned.
