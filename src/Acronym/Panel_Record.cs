@@ -224,7 +224,7 @@ namespace Acronym
 			m_onWindowClosed.AddListener(onClosed);
 		}
 
-		public void RemoveWindowClosedListner(UnityAction onClosed)
+		public void RemoveWindowClosedListener(UnityAction onClosed)
 		{
 			m_onWindowClosed.RemoveListener(onClosed);
 		}

@@ -115,7 +115,7 @@ namespace Acronym
                     m_scaleTween.enabled = true;
                 }
             }
-            Book.UI.RecordPanel.RemoveWindowClosedListner(OnRecordWindowClosed);
+            Book.UI.RecordPanel.RemoveWindowClosedListener(OnRecordWindowClosed);
         }
 
         private void OnRecordModeLocked(bool locked)
