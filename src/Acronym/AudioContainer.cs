@@ -61,10 +61,10 @@ namespace Acronym
         /// </summary>
         public void Expand(float value) {
             value = Mathf.Clamp01(value);
-            foreach (var starEnd in startEnds) {
-                var length = Mathf.Abs(starEnd.end - starEnd.start);
-                starEnd.start = Mathf.Clamp(starEnd.start - length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
-                starEnd.end = Mathf.Clamp(starEnd.end + length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
+            foreach (var startEnd in startEnds) {
+                var length = Mathf.Abs(startEnd.end - startEnd.start);
+                startEnd.start = Mathf.Clamp(startEnd.start - length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
+                startEnd.end = Mathf.Clamp(startEnd.end + length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
             }
         }
 
@@ -74,10 +74,10 @@ namespace Acronym
         /// </summary>
         public void Shrink(float value) {
             value = Mathf.Clamp01(value);
-            foreach (var starEnd in startEnds) {
-                var length = Mathf.Abs(starEnd.end - starEnd.start);
-                starEnd.start = Mathf.Clamp(starEnd.start + length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
-                starEnd.end = Mathf.Clamp(starEnd.end - length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
+            foreach (var startEnd in startEnds) {
+                var length = Mathf.Abs(startEnd.end - startEnd.start);
+                startEnd.start = Mathf.Clamp(startEnd.start + length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
+                startEnd.end = Mathf.Clamp(startEnd.end - length * value * 0.5f, 0, (audioClip ? audioClip.length : 1000f));
             }
         }
 
