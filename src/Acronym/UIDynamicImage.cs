@@ -57,9 +57,8 @@ namespace Acronym
             yield return null;
         }
 
-        private void _UnpackAndSet(TextAsset requestAsset)
+        private void _UnpackAndSet(TextAsset readAsset)
         {
-            TextAsset readAsset = requestAsset;
             if (readAsset != null)
             {
                 // The 2x2 size is only a placeholder, since LoadImage resizes the texture to the
