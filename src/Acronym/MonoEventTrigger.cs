@@ -256,7 +256,7 @@ namespace Acronym
 			}
 		}
 
-		private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+		private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			Entry trigger = FindTrigger(EventTriggerType.OnLevelWasLoaded);
 			if (trigger != null)
