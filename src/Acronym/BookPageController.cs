@@ -24,9 +24,6 @@ namespace Acronym
         BookPage activePage;
         bool available;
 
-        /// <summary>
-        /// This constant is not read in these lines.
-        /// </summary>
         const float ActivePageDepth = 3f;
 
         public RectTransform RectTransform
