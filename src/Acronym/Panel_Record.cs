@@ -172,7 +172,7 @@ namespace Acronym
 			else if (Application.platform == RuntimePlatform.Android)
 			{
 				AndroidPermissions permissions = Permissions.GetPermissionsObject<AndroidPermissions>();
-				if (permissions.DidRequestPermission("android.permission.RECORD_AUDIO"))
+				if (permissions.DidRequestPermission(Permissions.RecordAudioPermission))
 				{
 					Debug.Log("already asked for permission, displaying message to user");
 					m_requestWidget.SetActive(true);
