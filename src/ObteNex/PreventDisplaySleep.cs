@@ -11,7 +11,7 @@ namespace ObteNex
         /// <summary>
         /// The channel name and message ID must match what the sleep plugin listens for.
         /// </summary>
-        private const string PrevenSleepChannel = "PreventSleep";
+        private const string PreventSleepChannelName = "PreventSleep";
         private const int   ResetIdleTimerMessage = 1;
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace ObteNex
             // is retried on every later reset.
             if (this.preventSleepChannel == null)
             {
-                this.preventSleepChannel = Communicator.FindOrCreateChannel(PrevenSleepChannel);
+                this.preventSleepChannel = Communicator.FindOrCreateChannel(PreventSleepChannelName);
             }
 
             if (this.preventSleepChannel != null)
