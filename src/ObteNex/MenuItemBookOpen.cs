@@ -13,8 +13,8 @@ namespace ObteNex
 		public override void OnStateEnter( Animator animator, AnimatorStateInfo stateInfo, int layerIndex )
 		{
 			// The Animator must sit on the same object as a MenuItemBook, or this throws.
-			MenuItemBook startMenu = animator.GetComponent<MenuItemBook>();
-			startMenu.OnAnimationOpened();
+			MenuItemBook menuItemBook = animator.GetComponent<MenuItemBook>();
+			menuItemBook.OnAnimationOpened();
 		}
 
     }
