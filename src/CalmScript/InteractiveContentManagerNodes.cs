@@ -37,8 +37,7 @@ namespace CalmScript{
         {
             global::InteractiveContentManager interactiveContentManagerValue = interactiveContentManager.GetValue();
             if(interactiveContentManagerValue != null){
-                string[] returnedValue = interactiveContentManagerValue.GetContentNames();
-                result.Value = returnedValue;
+                result.Value = interactiveContentManagerValue.GetContentNames();
             } else {
                 // A missing manager gives a null array, not an empty one.
                 result.Value = null;
@@ -100,7 +99,7 @@ namespace CalmScript{
 
         protected override void OnExecuted()
         {
-            contentManager = interactiveContentManager.GetValue();;
+            contentManager = interactiveContentManager.GetValue();
             string contentNameValue = contentName.GetValue();
             if(contentManager != null){
                 contentManager.LoadInteractiveContent(contentNameValue);

@@ -78,8 +78,7 @@ namespace ObteNex
         {
             consumeEvent = false;
 
-            uint           oidUint = oidData.oid;
-            OidType        oid     = (OidType)oidUint;
+            OidType oid = (OidType)oidData.oid;
 
             MainMenu.MenuPage menuPage;
             if( this.oidPageMapping.TryGetValue(oid, out menuPage) && this.mainMenu.CurrentMenuPage != menuPage )

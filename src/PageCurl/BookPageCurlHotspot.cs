@@ -82,9 +82,7 @@ namespace PageCurl
         {
             get
             {
-                bool active = Input.touchCount > 0;
-
-                return active;
+                return Input.touchCount > 0;
             }
         }
 
