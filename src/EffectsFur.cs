@@ -241,7 +241,7 @@ public class EffectsFur : MonoBehaviour
                             BoneWeight[] mBoneWeights = bank.sharedMesh.boneWeights;
                             Matrix4x4[] mBindposes = GetComponent<SkinnedMeshRenderer>().sharedMesh.bindposes;
 
-                            string b = string.Empty;
+                            string boneIssues = string.Empty;
                             for (int j = 0; j < mBoneWeights.Length; j++)
                             {
                                 string bone0 = bank.bones[mBoneWeights[j].boneIndex0].name;
@@ -252,7 +252,7 @@ public class EffectsFur : MonoBehaviour
                                 {
                                     if (!boneIndexing.ContainsKey(bone))
                                     {
-                                        b += bone + " is not a bone of " + name + ", its weights go to the first bone\n";
+                                        boneIssues += bone + " is not a bone of " + name + ", its weights go to the first bone\n";
                                         boneIndexing.Add(bone, 0);
                                     }
                                 }
@@ -261,11 +261,11 @@ public class EffectsFur : MonoBehaviour
                                 mBoneWeights[j].boneIndex2 = boneIndexing[bone2];
                                 mBoneWeights[j].boneIndex3 = boneIndexing[bone3];
                             }
-                            if (b.Length > 0)
+                            if (boneIssues.Length > 0)
                             {
-                                b = string.Format("BoneIndexing issue(s):\n{0}", b);
-                                b += "\nReflection: Was the jointnames altered at some point?\n\n";
-                                Debug.LogWarning(b);
+                                boneIssues = string.Format("BoneIndexing issue(s):\n{0}", boneIssues);
+                                boneIssues += "\nReflection: Was the jointnames altered at some point?\n\n";
+                                Debug.LogWarning(boneIssues);
                             }
 
                             EffectsCloth ef = clothingReference[i].GetComponent<EffectsCloth>();
@@ -475,8 +475,8 @@ public class EffectsFur : MonoBehaviour
         int[] indi = furMesh.triangles;
         List<int> newIndi = new List<int>(indi.Length);
 
-        int cErrormanImAmused = indi.Length / 3;
-        for (int i = 0; i < cErrormanImAmused; i++)
+        int triangleCount = indi.Length / 3;
+        for (int i = 0; i < triangleCount; i++)
         {
             int k = i * 3;
             Color c = colors[indi[k]];
