@@ -81,7 +81,7 @@ public class DetectiveData : MonoBehaviour
             // Mark slots are grouped 50 per trail, so trail 2 mark 3 goes to slot 103; a trail
             // longer than 50 marks would spill into the next trail's slots, and trail 9 and beyond
             // runs past the 500-slot arrays.
-            int markNumber = (int)50 * randomTrail + j;
+            int markNumber = 50 * randomTrail + j;
 
             GameObject mark;
             mark = GameObject.CreatePrimitive(PrimitiveType.Sphere);
@@ -239,13 +239,13 @@ public class DetectiveData : MonoBehaviour
             {
                 if (closestDistance < markFindDistance)
                 {
-                    currentTrail = (int)(closest.trail);
+                    currentTrail = closest.trail;
 
                     // Within the full distance only the trail is picked; the child index moves
                     // only within the closer half-distance.
                     if (closestDistance <= markFindDistanceCloseEnough)
                     {
-                        lastSeenChild = (int)(closest.element);
+                        lastSeenChild = closest.element;
                     }
                 }
             }

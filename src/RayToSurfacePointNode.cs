@@ -21,8 +21,8 @@ public class RayToSurfacePointNode : ScriptAction
 	private OutputPort<Quaternion> outputRot = new OutputPort<Quaternion>();
 
 	protected override void OnExecuted() {
-		RaycastHit rayhit = (RaycastHit) inputRayhit;
-		float offset = (float) inputOffset;
+		RaycastHit rayhit = inputRayhit;
+		float offset = inputOffset;
 		// The normal is normalized so the offset is in world units.
 		outputPos.Value = rayhit.point + rayhit.normal.normalized * offset;
 		outputRot.Value = Quaternion.FromToRotation(Vector3.up, rayhit.normal);
