@@ -52,7 +52,7 @@ public class DetectiveData : MonoBehaviour
     [HideInInspector] public bool givingInput;
 
     // marks found
-    private float closestDist = 1000;
+    private float markDistance = 1000;
     [HideInInspector] public int[] markFound = new int[10];
 
     [HideInInspector] public bool[] goalsFound;
@@ -224,12 +224,12 @@ public class DetectiveData : MonoBehaviour
                 {
                     // Distance is measured to the stored position, not to the sphere, which sits
                     // pushed 0.025 along the normal.
-                    closestDist = Vector3.Distance(markPosition[i], rayPoint);
+                    markDistance = Vector3.Distance(markPosition[i], rayPoint);
                     child = markObject[i].GetComponent<DetecticeChild>();
 
-                    if (closestDistance > closestDist && markFindDistance > closestDist && child.isSeen)
+                    if (closestDistance > markDistance && markFindDistance > markDistance && child.isSeen)
                     {
-                        closestDistance = closestDist;
+                        closestDistance = markDistance;
                         closest = child;
                     }
                 }

@@ -272,21 +272,21 @@ public class PrototypeBandaidWounds : MonoBehaviour
 					bandAidSelectedDummy.eulerAngles = new Vector3(bandAidSelectedDummy.eulerAngles.x, bandAidSelectedDummy.eulerAngles.y, dummyRot);
 					// The sound is chosen from the name of the body part two levels up; later
 					// matches win, so a name containing both "Spine" and "Arm" gives 2.
-					string stringBuffer = hitInfo.transform.parent.parent.name;
+					string bodyPartName = hitInfo.transform.parent.parent.name;
 					audioIDBuffer = -1;
-					if (stringBuffer.Contains("Head"))
+					if (bodyPartName.Contains("Head"))
 					{
 						audioIDBuffer = 0;
 					}
-					if (stringBuffer.Contains("Spine"))
+					if (bodyPartName.Contains("Spine"))
 					{
 						audioIDBuffer = 1;
 					}
-					if (stringBuffer.Contains("Forearm") || stringBuffer.Contains("Arm"))
+					if (bodyPartName.Contains("Forearm") || bodyPartName.Contains("Arm"))
 					{
 						audioIDBuffer = 2;
 					}
-					if (stringBuffer.Contains("tail"))
+					if (bodyPartName.Contains("tail"))
 					{
 						audioIDBuffer = 3;
 					}
